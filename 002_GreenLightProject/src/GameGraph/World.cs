@@ -1,0 +1,103 @@
+using LorvoTec.Hud;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using LorvoTec;
+using GreenLightProject.GameStates;
+
+namespace GreenLightProject.GameGraph
+{
+    internal enum MarkerRotate
+    {
+        Rotate,
+        Direction,
+        Screen
+    }
+
+    /// <summary>
+    /// The order of these values matters if code computes a value by adding an index to the first
+    /// member of a numbered run.
+    /// </summary>
+    internal enum EntityDrawType
+    {
+        EntityType0,
+        EntityType1,
+        EntityType2,
+        EntityType3,
+        EntityType4,
+        EntityType5,
+        EntityType6,
+        EntityType7,
+        TrafficLight,
+        TLSelection0,
+        TLSelection1,
+        TLSelection2,
+        TLSelection3,
+        TLSelectionGen,
+        CtrlSlot0,
+        CtrlSlot1,
+        CtrlSlot2,
+        CtrlSlot3,
+        Destination,
+        Hospital,
+        NoEntry,
+        BackDrop,
+        QueueSign,
+        RedRing,
+        SpawnTag
+    }
+
+    internal enum PerformanceState
+    {
+        Idle,
+        Activated,
+        Execute
+    }
+
+    /// <summary>
+    /// Pairs an ambulance spawn node with the car group it is routed to.
+    /// </summary>
+    struct AmbulanceRoute
+    {
+        public int SpawnNodeID;
+        public int TargetGroup;
+    }
+
+    enum EntityMoveState
+    {
+        EndOfTrip,
+        Expire,
+        Expired,
+
+        NegotiateLink,
+        NegotiateNode
+    }
+
+    /// <summary>
+    /// A run of primitives drawn together, starting at StartIndex in the shared buffer.
+    /// </summary>
+    struct DrawBatch
+    {
+        public int StartIndex;
+        public int PrimCount;
+    }
+
+    enum GameNodeType
+    {
+        Normal,
+        Terminal
+    }
+
+    /// <summary>
+    /// One line of the score log, holding the count, multiplier, score and bonus for one item type
+    /// and car colour.
+    /// </summary>
+    struct ScoreLogItem
+    {
+        public int ItemType;
+        public int CarColour;
+        public int Count;
+        public int Mult;
+        public int Score;
+        public int Bonus;
+    }
+}
