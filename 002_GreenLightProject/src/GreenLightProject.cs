@@ -46,10 +46,10 @@ namespace GreenLightProject
                     // Its result is unused. A failure here, or in ShowComposeMessage (for example
                     // when the guide is already open), is caught below and only traced, so the
                     // button never crashes the game.
-                    GamerHelper.GetSignedInGamer(InputManager.GetInstance().MasterIndex());
+                    GamerHelper.GetSignedInGamer((PlayerIndex)InputManager.GetInstance().MasterIndex());
 
                     Microsoft.Xna.Framework.GamerServices.FriendCollection players = null;
-                    Microsoft.Xna.Framework.GamerServices.Guide.ShowComposeMessage(InputManager.GetInstance().MasterIndex(), "Hey, I just played this game - Carcophony, it's awsome. You should try it!", players);
+                    Microsoft.Xna.Framework.GamerServices.Guide.ShowComposeMessage((PlayerIndex)InputManager.GetInstance().MasterIndex(), "Hey, I just played this game - Carcophony, it's awsome. You should try it!", players);
                 }
                 catch (Exception e)
                 {
@@ -189,6 +189,7 @@ namespace GreenLightProject
             new GreenLightProject.GameStates.GameStateDebug();
 
             TextureManager.GetInstance().Initialise(Content);
+            ShaderManager.GetInstance().Initialise(Content);
             FontManager.GetInstance().Initialise(Content);
             PropertyDocCache.GetInstance().Initalise(Content);
 
@@ -278,10 +279,17 @@ namespace GreenLightProject
             FontManager.GetInstance().AddFont(FontEnum.SFUI_TitleMedium, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/TitleMedium"));
             FontManager.GetInstance().AddFont(FontEnum.SFUI_TitleSmall, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/TitleSmall"));
             FontManager.GetInstance().AddFont(FontEnum.XBOXPAD, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("xboxControllerSpriteFont"));
+            FontManager.GetInstance().AddFont(FontEnum.DealerPlateMedium, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/DealerPlateMedium"));
+            FontManager.GetInstance().AddFont(FontEnum.QuantumMedium, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/QuantumMedium"));
+            FontManager.GetInstance().AddFont(FontEnum.QuantumMedium2x, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/QuantumMedium2x"));
+            FontManager.GetInstance().AddFont(FontEnum.TrebuchetMS12, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/TrebuchetMS12"));
+            FontManager.GetInstance().AddFont(FontEnum.TrebuchetMS14, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/TrebuchetMS14"));
+            FontManager.GetInstance().AddFont(FontEnum.FONT_KROFTY, Content.Load<Microsoft.Xna.Framework.Graphics.SpriteFont>("Fonts/Krofty"));
             
             m_FontMain = FontManager.GetInstance().Font(FontEnum.DEBUG);
             
             Debug.GetInstance().SetFont(m_FontMain);
+            Debug.GetInstance().Init(GraphicsDevice, Content);
             
         }
 

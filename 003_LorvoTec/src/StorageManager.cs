@@ -135,6 +135,13 @@ namespace LorvoTec
         //! request a device / update
         public void Update()
         {
+            // An error set by the callback is reported on the game thread, to the top state.
+            if (TriggerError)
+            {
+                TriggerError = false;
+                GameStateStack.GetInstance().StorageManagerError();
+            }
+
             // A request is made only while waiting, when nothing is pending, and when there is no
             // connected device.
             if ((m_State == StorageState.Wait) &&

@@ -483,7 +483,7 @@ namespace GreenLightProject.GameGraph
 
         public void DebugDraw(SpriteBatch batch, Camera cam)
         {
-            SpriteFont font = FontManager.GetInstance().Font(FontEnum.f10);
+            SpriteFont font = FontManager.GetInstance().Font(FontEnum.DEBUG);
 
             Vector2 centre;
             foreach (GameNodeLink link in m_Links)

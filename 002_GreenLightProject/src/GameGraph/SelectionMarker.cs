@@ -55,8 +55,8 @@ namespace GreenLightProject.GameGraph
             {
                 MarkerEntry M = new MarkerEntry();
                 // Slot offsets the draw type, so consecutive slot values must map to consecutive
-                // enum members after TLSelectionH1.
-                M.Type = EntityDrawType.TLSelectionH1 + Slot;
+                // enum members after TLSelection0.
+                M.Type = EntityDrawType.TLSelection0 + Slot;
                 M.Position = new Vector2(0, 0);
                 M.Direction = new Vector2(1, 0);
                 M.Velocity = new Vector2(0, 0);
@@ -74,7 +74,7 @@ namespace GreenLightProject.GameGraph
             if(MultiMode)
             {
                 MarkerEntry M = new MarkerEntry();
-                M.Type = EntityDrawType.TLSelectionL1 + Slot;
+                M.Type = EntityDrawType.CtrlSlot0 + Slot;
                 M.Position = new Vector2(0, 0);
                 M.Direction = new Vector2(1, 0);
                 M.Velocity = new Vector2(0, 0);

@@ -1,5 +1,4 @@
 using LorvoTec;
-using LorvoTec.GFX;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

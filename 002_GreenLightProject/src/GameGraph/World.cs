@@ -72,32 +72,9 @@ namespace GreenLightProject.GameGraph
         NegotiateNode
     }
 
-    /// <summary>
-    /// A run of primitives drawn together, starting at StartIndex in the shared buffer.
-    /// </summary>
-    struct DrawBatch
-    {
-        public int StartIndex;
-        public int PrimCount;
-    }
-
     enum GameNodeType
     {
         Normal,
         Terminal
-    }
-
-    /// <summary>
-    /// One line of the score log, holding the count, multiplier, score and bonus for one item type
-    /// and car colour.
-    /// </summary>
-    struct ScoreLogItem
-    {
-        public int ItemType;
-        public int CarColour;
-        public int Count;
-        public int Mult;
-        public int Score;
-        public int Bonus;
     }
 }

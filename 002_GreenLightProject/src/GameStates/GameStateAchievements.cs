@@ -67,10 +67,10 @@ namespace GreenLightProject.GameStates
 					GameStateBase	G	= new GameStateMenu();
 					GameStateStackRequest	r;
 					r.State				= null;
-					r.Action			= GameStateAction.pop;
+					r.Action			= GameStateAction.Pop;
 					GameStateStack.GetInstance().AddCommand( r );
 					r.State				= G;
-					r.Action			= GameStateAction.push;
+					r.Action			= GameStateAction.Push;
 					GameStateStack.GetInstance().AddCommand( r );
 				}
 
@@ -187,7 +187,7 @@ namespace GreenLightProject.GameStates
 
             // Only the selected badge goes to rt0, is blurred into rt1, then added over a copy of
             // the backbuffer, which makes the glow.
-            RenderTarget2D Backbuffer = RenderTargetManager.GetInstance().Target(RT.BACKBUFFER);
+            RenderTarget2D Backbuffer = RenderTargetManager.GetInstance().Target(RT.Main);
             RenderTarget2D rt0 = RenderTargetManager.GetInstance().Target(RT.RT0);
             RenderTarget2D rt1 = RenderTargetManager.GetInstance().Target(RT.RT1);
             RenderTarget2D rt2 = RenderTargetManager.GetInstance().Target(RT.RT2);

@@ -20,7 +20,7 @@ namespace GreenLightProject.GameStates
             newState.ErrorType = GameStateErrorType.InputManagerError;
 
             GameStateStackRequest req = new GameStateStackRequest();
-            req.Action = GameStateAction.ADD_STATE;
+            req.Action = GameStateAction.Push;
             req.State = newState;
             GameStateStack.GetInstance().AddCommand(req);
 
@@ -34,7 +34,7 @@ namespace GreenLightProject.GameStates
             newState.ErrorType = GameStateErrorType.NoStorageError;
 
             GameStateStackRequest req = new GameStateStackRequest();
-            req.Action = GameStateAction.ADD_STATE;
+            req.Action = GameStateAction.Push;
             req.State = newState;
             GameStateStack.GetInstance().AddCommand(req);
         }

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using GreenLightProject.GameGraph;
 
@@ -495,7 +494,7 @@ namespace GreenLightProject.GameStates
             // leaves the menu showing.
             Request = new GameStateStackRequest();
             Request.State = new GameStateGreenFront();
-            Request.Action = GameStateAction.Load;
+            Request.Action = GameStateAction.ClearAndPush;
             GameStateStack.GetInstance().AddCommand(Request);
 
             Request = new GameStateStackRequest();

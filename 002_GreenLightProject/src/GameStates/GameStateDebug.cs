@@ -146,7 +146,7 @@ namespace GreenLightProject.GameStates
 			if	( Input.JustPressed( Buttons.B ) )
 			{
 				GameStateStackRequest	r	= new GameStateStackRequest();
-				r.Action					= GameStateAction.pop;
+				r.Action					= GameStateAction.Pop;
 				GameStateStack.GetInstance().AddCommand( r );
 			}
 
@@ -164,7 +164,7 @@ namespace GreenLightProject.GameStates
 			Rectangle D				= new Rectangle( 0, 0, 1280, 720 );
 			m_SpriteBatch.Draw( m_BasePanel, D, R2, Color.Gray );
 
-			SpriteFont		font	= FontManager.GetInstance().Font(FontEnum.Arial_16);
+			SpriteFont		font	= FontManager.GetInstance().Font(FontEnum.SCORE_FEEDBACK);
 			Vector2			p		= new Vector2( 500, 300 );
 			for ( int i = 0; i < m_Items.Count; i ++ )
 			{
@@ -195,7 +195,7 @@ namespace GreenLightProject.GameStates
 
 		public static void PoolDraw( SpriteBatch Batch, float y, string Name, int Allocated, int Free )
 		{
-			SpriteFont		font	= FontManager.GetInstance().Font(FontEnum.Arial_16);
+			SpriteFont		font	= FontManager.GetInstance().Font(FontEnum.SCORE_FEEDBACK);
 			Vector2			p1		= new Vector2( 800, y );
 			Vector2			p2		= new Vector2( 1000, y );
 			Vector2			p3		= new Vector2( 1050, y );
@@ -213,7 +213,7 @@ namespace GreenLightProject.GameStates
 
 		public static void DrawMemoyInfo( SpriteBatch Batch, float y, string Name, int Value )
 		{
-			SpriteFont		font	= FontManager.GetInstance().Font(FontEnum.Arial_16);
+			SpriteFont		font	= FontManager.GetInstance().Font(FontEnum.SCORE_FEEDBACK);
 			Vector2			p1		= new Vector2( 800, y );
 			Vector2			p2		= new Vector2( 1000, y );
 			Batch.DrawString( font, Name, p1, Color.White);

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using LorvoTec;
 using LorvoTec.Hud;
 
@@ -129,7 +128,7 @@ namespace GreenLightProject.GameStates
 		{
 			GameStateStackRequest Request = new GameStateStackRequest();
 			Request.State = new GameStateGreenFront();
-			Request.Action = GameStateAction.ChangeBase;
+			Request.Action = GameStateAction.ClearAndPush;
 			GameStateStack.GetInstance().AddCommand(Request);
 
 			Request = new GameStateStackRequest();

@@ -73,7 +73,7 @@ namespace GreenLightProject.GameStates
 		{
             GameStateStackRequest Request;
             Request.State = this;
-            Request.Action = GameStateAction.pop;
+            Request.Action = GameStateAction.Pop;
             GameStateStack.GetInstance().AddCommand(Request);
 		}
 

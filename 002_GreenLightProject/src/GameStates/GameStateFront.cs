@@ -3,7 +3,6 @@ using LorvoTec;
 using LorvoTec.Hud;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
@@ -11,12 +10,6 @@ using GreenLightProject.GameGraph;
 
 namespace GreenLightProject.GameStates
 {
-    enum FrontState
-    {
-        StateEntry,
-        StateMenu
-    }
-
     enum FrontTitleState
     {
         FadeIn,
@@ -175,22 +168,10 @@ namespace GreenLightProject.GameStates
 
     }
 
-    enum GameHiMode
-    {
-        Normal,
-        GameOver
-    }
-
     internal struct HazardHudItem
     {
         public TimerASR Timer;
         public HudItem Item;
-    }
-
-    enum StateOverEnum
-    {
-        Enter,
-        Sustain
     }
 
     internal struct DisableLinkEntry
@@ -280,18 +261,5 @@ namespace GreenLightProject.GameStates
         Rotate,
         Toxic,
         ClearWay
-    }
-
-    internal enum DebugItemType
-    {
-        Flag,
-        Action
-    }
-
-    internal enum GameStateErrorType
-    {
-        InputManagerError,
-        NoStorageError,
-        None
     }
 }

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 
 namespace GreenLightProject.GameStates
@@ -31,8 +30,9 @@ namespace GreenLightProject.GameStates
         Timer m_StateTimer, m_SoundTimer;
         GreenLightProject.GameGraph.ScoreCard m_Score;
         int m_FinalScore;
-        HighScoreTableEntry m_MyEntry;
+        public HighScoreTableEntry m_MyEntry;
         public string m_HiScoreTableName;
+        public GameStateHiScores m_HiScoreState;
         int m_ReportUpdateCount;
         bool m_CountSound;
         
@@ -146,7 +146,7 @@ namespace GreenLightProject.GameStates
                 Request.Action = GameStateAction.Pop;
                 GameStateStack.GetInstance().AddCommand(Request);
 
-                GameStateHiScores HiScoreState = new GameStateHiScores();
+                GameStateHiScores HiScoreState = m_HiScoreState;
                 // m_MyEntry is passed as it stands. It stays null unless something outside this
                 // file sets it.
                 HiScoreState.m_CurrentEntry = m_MyEntry;

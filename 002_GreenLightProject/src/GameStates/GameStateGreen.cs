@@ -204,8 +204,8 @@ namespace GreenLightProject.GameStates
             // saturation is squared, so 0.5 passes 0.25.
             if ((m_Saturation < 0.999f)&&(GameStateStack.GetInstance().AdvGraphics))
             {
-                rt1 = RenderTargetManager.GetInstance().Target(RT.TARGET_NORMAL);
-                rt2 = RenderTargetManager.GetInstance().Target(RT.TARGET_NORMAL_SMALL);
+                rt1 = RenderTargetManager.GetInstance().Target(RT.Main);
+                rt2 = RenderTargetManager.GetInstance().Target(RT.HalfA);
 
                 m_PostProcess.m_Blend = SpriteBlendMode.None;
                 m_PostProcess.ClearCorrection();

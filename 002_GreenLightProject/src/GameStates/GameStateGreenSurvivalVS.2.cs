@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using LorvoTec;
 using LorvoTec.Hud;
 using GreenLightProject.GameGraph;
-using Microsoft.Xna.Framework.Media;
 
 namespace GreenLightProject.GameStates
 {
@@ -298,7 +297,7 @@ namespace GreenLightProject.GameStates
                         m.MenuFile = "Data\\HudPages\\PauseMenuLayout";
                         request = new GameStateStackRequest();
                         request.State = m;
-                        request.Action = GameStateAction.GameStateAction_Add;
+                        request.Action = GameStateAction.Push;
                         GameStateStack.GetInstance().AddCommand( request );
                     }
 
@@ -324,7 +323,7 @@ namespace GreenLightProject.GameStates
                             m.MenuFile = "Data\\HudPages\\PauseVSMenuLayout";
                             request = new GameStateStackRequest();
                             request.State = m;
-                            request.Action = GameStateAction.GameStateAction_Add;
+                            request.Action = GameStateAction.Push;
                             GameStateStack.GetInstance().AddCommand( request );
                         }
                     }
@@ -677,7 +676,7 @@ namespace GreenLightProject.GameStates
                             bool bRespawn = false;
                             foreach( Entity an in m_AmbEntity )
                             {
-                                if( an.State() == EntityState.EntityState_Ended )
+                                if( an.State() == EntityMoveState.EndOfTrip )
                                 {
                                     if( m_AmbValid[ i2 ] == true )
                                     {
@@ -768,9 +767,9 @@ namespace GreenLightProject.GameStates
             {
                 // Ambulances still driving are marked for killing. Ended ones are left alone
                 // before the list is cleared.
-                if( entry.State() != EntityState.EntityState_Ended )
+                if( entry.State() != EntityMoveState.EndOfTrip )
                 {
-                    entry.SetType( EntityType.EntityType_Kill );
+                    entry.ScheduleExpire();
                 }
             }
 
@@ -1259,8 +1258,8 @@ namespace GreenLightProject.GameStates
         public override void Draw()
         {
             DrawBase();
-            RenderTarget2D sourceTarget = RenderTargetManager.GetInstance().Target( RT.RT_Render1 );
-            RenderTarget2D finalTarget = RenderTargetManager.GetInstance().Target( RT.RT_Render0 );
+            RenderTarget2D sourceTarget = RenderTargetManager.GetInstance().Target( RT.Main );
+            RenderTarget2D finalTarget = RenderTargetManager.GetInstance().Target( RT.RT0 );
 
             m_PostProcess.m_Blend = SpriteBlendMode.None;
 
@@ -1304,10 +1303,10 @@ namespace GreenLightProject.GameStates
                 m_SpriteBatch.End();
 
                 //Render into aux RTs to do out of fov blur
-                RenderTarget2D fxTarget1 = RenderTargetManager.GetInstance().Target( RT.RT_Post0 );
-                RenderTarget2D fxTarget2 = RenderTargetManager.GetInstance().Target( RT.RT_Post1 );
-                RenderTarget2D fxTarget3 = RenderTargetManager.GetInstance().Target( RT.RT_Post2 );
-                RenderTarget2D fxTarget4 = RenderTargetManager.GetInstance().Target( RT.RT_Post3 );
+                RenderTarget2D fxTarget1 = RenderTargetManager.GetInstance().Target( RT.RT1 );
+                RenderTarget2D fxTarget2 = RenderTargetManager.GetInstance().Target( RT.RT2 );
+                RenderTarget2D fxTarget3 = RenderTargetManager.GetInstance().Target( RT.RT3 );
+                RenderTarget2D fxTarget4 = RenderTargetManager.GetInstance().Target( RT.RT4 );
 
 
                 m_PostProcess.m_Blend = SpriteBlendMode.None;
@@ -1470,7 +1469,7 @@ namespace GreenLightProject.GameStates
 
             GameStateStackRequest request;
             request.State = state;
-            request.Action = GameStateAction.GameStateAction_Add;
+            request.Action = GameStateAction.Push;
             GameStateStack.GetInstance().AddCommand( request );
 
             m_GameOverTimer = new Timer( 2.0f );

@@ -11,11 +11,6 @@ namespace GreenLightProject.GameStates {
 	/// <summary>
 	/// Timed effects that one team puts on another in versus mode.
 	/// </summary>
-	enum AffectType {
-		Rotate,
-		Toxic,
-		ClearWay,
-	}
 	class Affector{
 		public int m_CarGroup;
 		public float m_CurrentY;

@@ -121,11 +121,11 @@ namespace GreenLightProject.GameStates
             GameStateStackRequest R;
 
             R.State = (GameStateBase)front;
-            R.Action = GameStateAction.SA_QUEUE_AND_WAIT;   
+            R.Action = GameStateAction.ClearAndPush;   
             GameStateStack.GetInstance().AddCommand(R);
 
             R.State = (GameStateBase)menu;
-            R.Action = GameStateAction.SA_PUSH_OVERLAY;
+            R.Action = GameStateAction.Push;
             GameStateStack.GetInstance().AddCommand(R);
 		}
 		
@@ -249,8 +249,8 @@ namespace GreenLightProject.GameStates
 			
 	            // Bloom pass: bright parts go to SWAP3, are blurred in SWAP, and are added over a
 	            // copy of the resolved scene, which is then copied back into RT_RESOLVE.
-	            RenderTarget2D Scene = RenderTargetManager.GetInstance().Target(RT.RT_RESOLVE);
-	            RenderTarget2D SceneSwap = RenderTargetManager.GetInstance().Target(RT.RT_SWAP3);
+	            RenderTarget2D Scene = RenderTargetManager.GetInstance().Target(RT.Main);
+	            RenderTarget2D SceneSwap = RenderTargetManager.GetInstance().Target(RT.HalfA);
 
     	        m_Graphics.GraphicsDevice.SetRenderTarget(0, SceneSwap);
             	m_Graphics.GraphicsDevice.Clear(Color.Black);
@@ -260,9 +260,9 @@ namespace GreenLightProject.GameStates
             	m_WorldList[0].DrawBloomSprites(m_SpriteBatch, true);
             	m_SpriteBatch.End();
 
-            RenderTarget2D Blur = RenderTargetManager.GetInstance().Target(RT.RT_SWAP);
-            RenderTarget2D BlurSwap = RenderTargetManager.GetInstance().Target(RT.RT_SWAP2);
-            RenderTarget2D BlurMip2 = RenderTargetManager.GetInstance().Target(RT.RT_SWAP4);
+            RenderTarget2D Blur = RenderTargetManager.GetInstance().Target(RT.QuarterA);
+            RenderTarget2D BlurSwap = RenderTargetManager.GetInstance().Target(RT.QuarterB);
+            RenderTarget2D BlurMip2 = RenderTargetManager.GetInstance().Target(RT.RT0);
 
             m_PostProcess.m_Blend = SpriteBlendMode.None;
             m_PostProcess.ImageCopy(SceneSwap, Blur, Color.White);

@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Storage;
 
 using LorvoTec;
 using LorvoTec.Hud;
-using LorvoTec.Anim;
 
 using GreenLightProject.GameGraph;
 
@@ -382,7 +381,7 @@ namespace GreenLightProject.GameStates
 					// Clear then Push queues a full stack reset before the menu opens, so this
 					// screen is dropped.
 					Request.State = null;
-					Request.Action = GameStateAction.Clear;
+					Request.Action = GameStateAction.DestroyToRoot;
 					GameStateStack.GetInstance().AddCommand(Request);
 
 					Request.State = MenuScreen;
@@ -434,7 +433,7 @@ namespace GreenLightProject.GameStates
 							Request.State = TitleScreen;
 							// ClearPrevious with the title screen, then a push of the scores
 							// screen, leaves title then scores on the stack.
-							Request.Action = GameStateAction.ClearPrevious;
+							Request.Action = GameStateAction.ClearAndPush;
 							GameStateStack.GetInstance().AddCommand(Request);
 
 							Request.State = ScoresScreen;
@@ -629,7 +628,7 @@ namespace GreenLightProject.GameStates
 						
 						GameStateStackRequest	Request = new GameStateStackRequest();
 						Request.State = GameScreen;
-						Request.Action = GameStateAction.ClearPrevious;
+						Request.Action = GameStateAction.ClearAndPush;
 						GameStateStack.GetInstance().AddCommand(Request);
 						
 						AudioManager.GetInstance().PlayFX("WaveStart");
@@ -911,10 +910,10 @@ namespace GreenLightProject.GameStates
 			if (DrmOffset > 1)
 				DrmOffset = 1;
 	
-			RenderTarget2D		BackBuffer = RenderTargetManager.GetInstance().Target(RT.Back);
-			RenderTarget2D		GlowBuffer = RenderTargetManager.GetInstance().Target(RT.Glow);
-			RenderTarget2D		GlowTemp = RenderTargetManager.GetInstance().Target(RT.GlowTemp);
-			RenderTarget2D		GlowLarge = RenderTargetManager.GetInstance().Target(RT.LargeGlow);
+			RenderTarget2D		BackBuffer = RenderTargetManager.GetInstance().Target(RT.Main);
+			RenderTarget2D		GlowBuffer = RenderTargetManager.GetInstance().Target(RT.HalfA);
+			RenderTarget2D		GlowTemp = RenderTargetManager.GetInstance().Target(RT.QuarterA);
+			RenderTarget2D		GlowLarge = RenderTargetManager.GetInstance().Target(RT.QuarterB);
 
 
 			//	Draw the menu backdrop

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using LorvoTec;
-using LorvoTec.GameStates;
 using LorvoTec.Hud;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using LorvoTec.Particles;
-using LorvoTec.SceneGraphs.GameObjectComponents;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 
@@ -220,7 +217,7 @@ namespace GreenLightProject.GameStates
 
                 requestEnter = new GameStateStackRequest();
                 requestEnter.State = backState;
-                requestEnter.Action = GameStateAction.Create;
+                requestEnter.Action = GameStateAction.Push;
 
                 GameStateStack.GetInstance().AddCommand(requestEnter);
                 return;

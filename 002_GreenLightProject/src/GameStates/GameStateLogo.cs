@@ -59,8 +59,8 @@ namespace GreenLightProject.GameStates
 		public override void Update( float fDeltaTime )
 		{
 			// While a storage error is shown, the intro pauses and does not move on.
-			if ( StorageManager.GetInstance().State == StorageState.ERROR
-				|| StorageManager.GetInstance().State == StorageState.ConfirmError )
+			if ( StorageManager.GetInstance().State == StorageState.NoStorageError
+				|| StorageManager.GetInstance().State == StorageState.Wait )
 				return;
 
             m_Timer.Update( fDeltaTime );
@@ -91,10 +91,10 @@ namespace GreenLightProject.GameStates
 				// Clears the stack to the front end and then pushes the title on top, so backing
 				// out of the title returns to the front end.
 				r.State         = new GameStateGreenFront();
-                r.Action        = GameStateAction.clearandpush;
+                r.Action        = GameStateAction.ClearAndPush;
                 GameStateStack.GetInstance().AddCommand(r);
                 r.State         = new GameStateTitle();
-                r.Action        = GameStateAction.push;
+                r.Action        = GameStateAction.Push;
                 GameStateStack.GetInstance().AddCommand(r);
 
 			}
@@ -124,7 +124,7 @@ namespace GreenLightProject.GameStates
 
 		public override void	Draw()
 		{
-			RenderTarget2D Backbuffer = RenderTargetManager.GetInstance().Target(RT.BACKBUFFER);
+			RenderTarget2D Backbuffer = RenderTargetManager.GetInstance().Target(RT.Main);
 			RenderTarget2D RT0 = RenderTargetManager.GetInstance().Target(RT.RT0);
 			RenderTarget2D RT1 = RenderTargetManager.GetInstance().Target(RT.RT1);
 			RenderTarget2D RT2 = RenderTargetManager.GetInstance().Target(RT.RT2);

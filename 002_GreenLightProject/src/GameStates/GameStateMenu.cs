@@ -102,11 +102,11 @@ namespace GreenLightProject.GameStates {
 				// when no controller is connected.
 				if (player.JustPressed(Buttons.B) ||
 						(player.JustPressed(Buttons.Start) && !m_IsMainMenu ||
-						(m_IsMainMenu && LorvoTec.InputManager.GetInstance().State == InputManagerState.NO_CONTROLLER_CONNECTED))) {
+						(m_IsMainMenu && LorvoTec.InputManager.GetInstance().State == InputManagerState.ContDisconnect))) {
 
 					LorvoTec.GameStateStackRequest cmd;
 					cmd = new LorvoTec.GameStateStackRequest();
-					cmd.Action = LorvoTec.GameStateAction.POP;
+					cmd.Action = LorvoTec.GameStateAction.Pop;
 					LorvoTec.GameStateStack.GetInstance().AddCommand(cmd);
 					if (m_IsMainMenu) {
 						LorvoTec.AudioManager.GetInstance().PlayFX("TickNo");
@@ -114,7 +114,7 @@ namespace GreenLightProject.GameStates {
 						// The same request object is sent again as a PUSH of the title screen
 						// after the POP.
 						cmd.State = title;
-						cmd.Action = LorvoTec.GameStateAction.PUSH;
+						cmd.Action = LorvoTec.GameStateAction.Push;
 						LorvoTec.GameStateStack.GetInstance().AddCommand(cmd);
 					}
 				}

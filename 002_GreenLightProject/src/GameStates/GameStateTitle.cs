@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Storage;
 using LorvoTec.Hud;
@@ -193,7 +192,7 @@ namespace GreenLightProject.GameStates
 
         private void DrawTitle(float alpha)
         {
-            SpriteFont l_Font = FontManager.GetInstance().Font(FontEnum.TitleFont);
+            SpriteFont l_Font = FontManager.GetInstance().Font(FontEnum.SFUI_Title);
             string l_TheGLPString = "The Green Light Project";
             Vector2 l_Size = l_Font.MeasureString(l_TheGLPString);
             Vector2 l_Pos = new Vector2(640, 250);
@@ -262,11 +261,11 @@ namespace GreenLightProject.GameStates
             GameProgress.GetInstance().SetSessionItem("menulist::Data\\MainMenu", "1");
             GameStateStackRequest l_Request = new GameStateStackRequest();
             // Clear out any old screens and hard reset.
-            l_Request.Action = GameStateAction.Clear;
+            l_Request.Action = GameStateAction.DestroyToRoot;
             GameStateStack.GetInstance().AddCommand(l_Request);
             GameStateMenu l_Campaign = new GameStateMenu();
             l_Request.State = l_Campaign;
-            l_Request.Action = GameStateAction.Add;
+            l_Request.Action = GameStateAction.Push;
             GameStateStack.GetInstance().AddCommand(l_Request);
         }
 

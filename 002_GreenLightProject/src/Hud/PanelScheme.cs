@@ -259,7 +259,7 @@ namespace GreenLightProject.Hud
         {
             // The font, pad and reference position must be set before SetText, because SetText
             // calls Resize.
-            m_Font = FontManager.GetInstance().Font(FontEnum.ConsoleFont);
+            m_Font = FontManager.GetInstance().Font(FontEnum.DEBUG);
             m_Pad = new Vector2(40, 40);
             m_ReferencePos = pos;
             SetScheme(scheme);

@@ -50,7 +50,7 @@ namespace GreenLightProject.Hud {
 
 
 		public ScorePanel() {
-			m_Font = FontManager.GetInstance().Font(FontEnum.MENU_ENTRY_1);
+			m_Font = FontManager.GetInstance().Font(FontEnum.SFUI_Verdana16);
 			Size = new Vector2(250, 140);
 			Position = new Vector2(50, 45);
 			m_Format = new StringFormat();

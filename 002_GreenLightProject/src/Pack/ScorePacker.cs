@@ -5,45 +5,6 @@ namespace GreenLightProject.Pack
     using LorvoTec;
 
     /// <summary>
-    /// Supported operations for the packed score comms.
-    /// </summary>
-    internal enum PackOps
-    {
-        Power,
-        PowerMult,
-        Mult,
-        DblMult,
-        Add,
-    };
-
-    /// <summary>
-    /// A simple structure used by the score packing class to store instructions needed to recreate a 
-    /// player's score based on their name.
-    /// </summary>
-    internal struct PackComm
-    {
-        /// <summary>
-        /// The operation to use.
-        /// </summary>
-        public PackOps Op;
-
-        /// <summary>
-        /// The character to use in the player name.
-        /// </summary>
-        public int Target;
-
-        /// <summary>
-        /// The first parameter for the operation.
-        /// </summary>
-        public int Param1;
-
-        /// <summary>
-        /// The second parameter for the operation (not all use it).
-        /// </summary>
-        public int Param2;
-    }
-
-    /// <summary>
     /// The ScorePacker class takes a score and a player name, and generates a char string
     /// that encodes the score such that it can be decoded by the class from just the name and
     /// the string.

@@ -1,0 +1,22 @@
+// Stand-in for XNA Framework 3.1: ContentLoadException.
+using System;
+
+namespace Microsoft.Xna.Framework.Content
+{
+    public class ContentLoadException : Exception
+    {
+        public ContentLoadException()
+        {
+        }
+
+        public ContentLoadException(string message)
+            : base(message)
+        {
+        }
+
+        public ContentLoadException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for XNA Framework 3.1: ContentReader (reads the asset's file; made by the ContentManager).
+using System.IO;
+
+namespace Microsoft.Xna.Framework.Content
+{
+    public sealed class ContentReader : BinaryReader
+    {
+        internal ContentReader(ContentManager contentManager, Stream input, string assetName)
+            : base(input)
+        {
+            ContentManager = contentManager;
+            AssetName = assetName;
+        }
+
+        public ContentManager ContentManager { get; private set; }
+        public string AssetName { get; private set; }
+    }
+}

@@ -1,0 +1,72 @@
+// Stand-in for XNA Framework 3.1: Guide (never visible; its dialogs complete at once).
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.Storage;
+
+namespace Microsoft.Xna.Framework.GamerServices
+{
+    public static class Guide
+    {
+        static Guide()
+        {
+            SimulateTrialMode = true;
+        }
+
+        public static bool IsVisible { get { return false; } }
+
+        //! Stand-in only: true (the default) plays the unpaid trial; only a test sets it false for the full version.
+        public static bool SimulateTrialMode { get; set; }
+
+        public static bool IsTrialMode { get { return SimulateTrialMode; } }
+
+        //! completes at once with a connected device (see StorageDevice)
+        public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
+        {
+            return new GuideAsyncResult(StorageDevice.Select(), state).Complete(callback);
+        }
+
+        public static IAsyncResult BeginShowStorageDeviceSelector(PlayerIndex player, AsyncCallback callback, object state)
+        {
+            return BeginShowStorageDeviceSelector(callback, state);
+        }
+
+        public static StorageDevice EndShowStorageDeviceSelector(IAsyncResult result)
+        {
+            return (StorageDevice)Finished(result).Result;
+        }
+
+        //! completes at once with the default text, as if the player accepted it
+        public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state)
+        {
+            return new GuideAsyncResult(defaultText, state).Complete(callback);
+        }
+
+        public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state, bool usePasswordMode)
+        {
+            return BeginShowKeyboardInput(player, title, description, defaultText, callback, state);
+        }
+
+        public static string EndShowKeyboardInput(IAsyncResult result)
+        {
+            return (string)Finished(result).Result;
+        }
+
+        public static void ShowComposeMessage(PlayerIndex player, string text, IEnumerable<Gamer> recipients)
+        {
+        }
+
+        public static void ShowMarketplace(PlayerIndex player)
+        {
+        }
+
+        static GuideAsyncResult Finished(IAsyncResult result)
+        {
+            GuideAsyncResult finished = result as GuideAsyncResult;
+            if (finished == null)
+            {
+                throw new ArgumentException("The IAsyncResult did not come from this Guide.", "result");
+            }
+            return finished;
+        }
+    }
+}

@@ -1,0 +1,128 @@
+// Stand-in for XNA Framework 3.1: SpriteBatch (draws nothing; keeps the strings of the current frame).
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public class SpriteBatch : GraphicsResource
+    {
+        //! strings drawn since the frame began, in drawing order; the Game prints them while it runs
+        static readonly List<string> s_FrameStrings = new List<string>();
+        static readonly object s_Lock = new object();
+
+        public SpriteBatch(GraphicsDevice graphicsDevice)
+            : base(graphicsDevice)
+        {
+        }
+
+        internal static void BeginFrame()
+        {
+            lock (s_Lock)
+            {
+                s_FrameStrings.Clear();
+            }
+        }
+
+        internal static List<string> FrameStrings
+        {
+            get
+            {
+                lock (s_Lock)
+                {
+                    return new List<string>(s_FrameStrings);
+                }
+            }
+        }
+
+        public void Begin()
+        {
+        }
+
+        public void Begin(SpriteBlendMode blendMode)
+        {
+        }
+
+        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode)
+        {
+        }
+
+        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode, Matrix transformMatrix)
+        {
+        }
+
+        public void End()
+        {
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
+        {
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color)
+        {
+        }
+
+        public void Draw(Texture2D texture, Rectangle destinationRectangle, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, SpriteEffects effects, float layerDepth)
+        {
+        }
+
+        public void Draw(Texture2D texture, Vector2 position, Color color)
+        {
+        }
+
+        public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color)
+        {
+        }
+
+        public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+        {
+        }
+
+        public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
+        {
+        }
+
+        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
+        {
+            Keep(text);
+        }
+
+        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+        {
+            Keep(text);
+        }
+
+        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
+        {
+            Keep(text);
+        }
+
+        public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color)
+        {
+            Keep(text.ToString());
+        }
+
+        public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
+        {
+            Keep(text.ToString());
+        }
+
+        public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
+        {
+            Keep(text.ToString());
+        }
+
+        static void Keep(string text)
+        {
+            if (text == null)
+            {
+                throw new ArgumentNullException("text");
+            }
+            lock (s_Lock)
+            {
+                s_FrameStrings.Add(text);
+            }
+        }
+    }
+}

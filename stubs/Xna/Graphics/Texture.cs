@@ -1,0 +1,13 @@
+// Stand-in for XNA Framework 3.1: Texture.
+namespace Microsoft.Xna.Framework.Graphics
+{
+    public abstract class Texture : GraphicsResource
+    {
+        protected Texture(GraphicsDevice graphicsDevice)
+            : base(graphicsDevice)
+        {
+        }
+
+        public int LevelCount { get; protected set; }
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for XNA Framework 3.1: GamePad (pad One from the terminal's keyboard; states set by tests).
+using System;
+
+namespace Microsoft.Xna.Framework.Input
+{
+    public static class GamePad
+    {
+        static readonly GamePadState?[] s_SetStates = new GamePadState?[4];
+        static readonly object s_Lock = new object();
+
+        //! Stand-in only: the state GetState gives for this pad from now on (a default state disconnects it).
+        public static void SetState(PlayerIndex playerIndex, GamePadState state)
+        {
+            lock (s_Lock)
+            {
+                s_SetStates[(int)playerIndex] = state;
+            }
+        }
+
+        //! A state set by a test wins; else pad One reads the terminal's keys; else the pad is not connected.
+        public static GamePadState GetState(PlayerIndex playerIndex)
+        {
+            lock (s_Lock)
+            {
+                GamePadState? set = s_SetStates[(int)playerIndex];
+                if (set.HasValue)
+                {
+                    return set.Value;
+                }
+            }
+            if (playerIndex == PlayerIndex.One && TerminalPad.IsAvailable)
+            {
+                return TerminalPad.GetState();
+            }
+            return new GamePadState();
+        }
+
+        public static GamePadState GetState(PlayerIndex playerIndex, GamePadDeadZone deadZoneMode)
+        {
+            return GetState(playerIndex);
+        }
+
+        public static bool SetVibration(PlayerIndex playerIndex, float leftMotor, float rightMotor)
+        {
+            return GetState(playerIndex).IsConnected;
+        }
+    }
+}
