@@ -81,6 +81,7 @@ namespace LorvoTec
         {
             PropertyDoc Doc = PropertyDocCache.GetInstance().PropertyDoc(DocName);
             m_Items.Clear();
+            m_GlobalUnlock = false;
             foreach (PropertyNode Node in Doc.GetRoot().Children())
             {
                 GameProgressItem Item = new GameProgressItem();

@@ -43,8 +43,11 @@ namespace LorvoTec
         //! changed since the last save
         bool m_Dirty;
 
+        //! the lists are changed on the game thread and saved on this component's thread
+        object m_Lock = new object();
+
         //! Session is the LIVE session scores were exchanged over; exchanging is not rebuilt and
-        //! callers pass null. Title names the game.
+        //! callers pass null. Saves go to the StorageManager's container, named after the title.
         public HighscoreComponent(Game game, object Session, string Title)
         {
             m_ListPool = new PoolAllocator<List<Highscore>>(MaxCategories + 1, MaxCategories + 1);
@@ -95,7 +98,7 @@ namespace LorvoTec
         //! copy a leaderboard into Buffer; returns the count copied
         public int GetHighscores(Highscore[] Buffer, int Category)
         {
-            lock (m_Messages)
+            lock (m_Lock)
             {
                 List<Highscore> List = m_Scores[Category];
                 int Count = System.Math.Min(List.Count, Buffer.Length);
@@ -123,7 +126,7 @@ namespace LorvoTec
             {
                 return;
             }
-            lock (m_Messages)
+            lock (m_Lock)
             {
                 m_Messages.RemoveAll(m => m.Gamer == Kind);
                 Highscore Message = new Highscore();
@@ -148,7 +151,7 @@ namespace LorvoTec
         public override void LoadData(FileStream InputFile)
         {
             StreamReader Reader = new StreamReader(InputFile);
-            lock (m_Messages)
+            lock (m_Lock)
             {
                 string Line;
                 while ((Line = Reader.ReadLine()) != null)
@@ -175,7 +178,7 @@ namespace LorvoTec
         {
             StreamWriter Writer = new StreamWriter(OutputFile);
             StringFormat Format = new StringFormat();
-            lock (m_Messages)
+            lock (m_Lock)
             {
                 for (int i = 0; i < MaxCategories; i++)
                 {
