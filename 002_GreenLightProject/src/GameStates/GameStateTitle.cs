@@ -105,6 +105,7 @@ namespace GreenLightProject.GameStates
             m_CurrentTitles = new List<TitleSignEntry>();
             m_CurrentTitleCount = 0;
             m_StateTimer = new LorvoTec.Timer(10.0f);
+            TitleStateIn(true);
         }
 
         /// <summary>
