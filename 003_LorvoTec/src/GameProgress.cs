@@ -76,12 +76,13 @@ namespace LorvoTec
         }
 
         //! read the items: one child per item, named by its id, with Desc, DescInTrial,
-        //! TriggerDesc, Trigger (id whose use unlocks it), Trial and Locked
+        //! TriggerDesc, Trigger (id whose use unlocks it), Trial and Locked; a new session begins
         public void LoadInital(string DocName)
         {
             PropertyDoc Doc = PropertyDocCache.GetInstance().PropertyDoc(DocName);
             m_Items.Clear();
             m_GlobalUnlock = false;
+            m_Session.Clear();
             foreach (PropertyNode Node in Doc.GetRoot().Children())
             {
                 GameProgressItem Item = new GameProgressItem();

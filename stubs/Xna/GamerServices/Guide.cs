@@ -19,10 +19,16 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static bool IsTrialMode { get { return SimulateTrialMode; } }
 
-        //! completes at once with a connected device (see StorageDevice)
+        //! Stand-in only, for tests: true makes the storage selector hand back no device, as when the player cancels it.
+        public static bool SimulateNoStorageDevice { get; set; }
+
+        //! Stand-in only, for tests: when set, the next keyboard completes with this text instead of the default text.
+        public static string SimulateKeyboardText { get; set; }
+
+        //! completes at once with a connected device (see StorageDevice), or none under SimulateNoStorageDevice
         public static IAsyncResult BeginShowStorageDeviceSelector(AsyncCallback callback, object state)
         {
-            return new GuideAsyncResult(StorageDevice.Select(), state).Complete(callback);
+            return new GuideAsyncResult(SimulateNoStorageDevice ? null : StorageDevice.Select(), state).Complete(callback);
         }
 
         public static IAsyncResult BeginShowStorageDeviceSelector(PlayerIndex player, AsyncCallback callback, object state)
@@ -35,10 +41,12 @@ namespace Microsoft.Xna.Framework.GamerServices
             return (StorageDevice)Finished(result).Result;
         }
 
-        //! completes at once with the default text, as if the player accepted it
+        //! completes at once with the default text (or a test's SimulateKeyboardText), as if the player accepted it
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state)
         {
-            return new GuideAsyncResult(defaultText, state).Complete(callback);
+            string text = SimulateKeyboardText ?? defaultText;
+            SimulateKeyboardText = null;
+            return new GuideAsyncResult(text, state).Complete(callback);
         }
 
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state, bool usePasswordMode)
