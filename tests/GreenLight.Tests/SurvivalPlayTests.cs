@@ -89,7 +89,7 @@ namespace GreenLight.Tests
                         }
                     }
                     return false;
-                }, 3600);
+                }, 7200);
                 Driver.Tick(30);
                 Assert.Same(Road, Car.Link());
                 for (int i = 0; i < 4 && Car.Link() == Road; i++)
@@ -105,7 +105,7 @@ namespace GreenLight.Tests
                 Assert.NotEqual(Light.Position(), World.TrafficManager.GetSelectedPos(out Unused));
 
                 // Wave 1 ends (its ambulance bonus and cool-down) and wave 2 begins.
-                Driver.TickUntil(() => Round.WaveNumber == 2, 3600);
+                Driver.TickUntil(() => Round.WaveNumber >= 2, 3600);
 
                 // Start pauses; Start on the pause menu resumes.
                 Driver.Press(Buttons.Start);

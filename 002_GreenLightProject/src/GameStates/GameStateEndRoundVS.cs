@@ -150,14 +150,14 @@ namespace GreenLightProject.GameStates
                 LobbyState.m_FullResetBack = true;
 
                 GameStateStackRequest Request = new GameStateStackRequest();
-                // Pop, then push the lobby. The lobby's back action does a full reset to the main
-                // menu.
+                // Pop this screen, then the lobby replaces the finished round. The lobby's back
+                // action does a full reset to the main menu.
                 Request.Action = GameStateAction.Pop;
                 GameStateStack.GetInstance().AddCommand(Request);
 
                 Request = new GameStateStackRequest();
                 Request.State = LobbyState;
-                Request.Action = GameStateAction.Push;
+                Request.Action = GameStateAction.Replace;
                 GameStateStack.GetInstance().AddCommand(Request);
             }
 

@@ -135,9 +135,8 @@ namespace GreenLightProject.GameStates
             for( int i = 0 ; i < PlayerParty.Count ; i++ )
             {
                 InputManager.GetInstance().DirectPadState( PlayerParty[ i ].InputIndex );
-                // Spawn node and pan depend on the player's slot. Only slot 0 pans left and every
-                // later player pans right, whatever their team.
-                m_WorldList[ PlayerParty[ i ].TeamIndex ].TrafficManager.AddPlayer( PlayerParty[ i ].InputIndex, true, m_MultiSpawnNodeID[ i ], i == 0 ? -100 : 100 );
+                // The spawn node depends on the player's slot; the pan follows their team's side.
+                m_WorldList[ PlayerParty[ i ].TeamIndex ].TrafficManager.AddPlayer( PlayerParty[ i ].InputIndex, true, m_MultiSpawnNodeID[ i ], PlayerParty[ i ].TeamIndex == 0 ? -100 : 100 );
             }
 
             PropertyNode CameraNode = PDoc.GetRoot().FindChildByName( "Camera" );

@@ -55,10 +55,10 @@ namespace GreenLightProject.GameStates {
 		}
 
 		public bool IsEntryUsed(DisableLinkEntry entry) {
-			// Matches only Rotate affectors that have both the same FromID and the same ToID as
+			// Matches only NoEntry affectors that have both the same FromID and the same ToID as
 			// the entry.
 			foreach (Affector a in Affectors)
-				if (a.m_Affect == AffectType.Rotate)
+				if (a.m_Affect == AffectType.NoEntry)
 					if (a.FromID == entry.FromID)
 						if (a.ToID == entry.ToID)
 							return true;
