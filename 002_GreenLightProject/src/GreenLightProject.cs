@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Xna.Framework;
 using LorvoTec;
 
 namespace GreenLightProject
@@ -47,10 +46,10 @@ namespace GreenLightProject
                     // Its result is unused. A failure here, or in ShowComposeMessage (for example
                     // when the guide is already open), is caught below and only traced, so the
                     // button never crashes the game.
-                    GamerHelper.GetSignedInGamer((PlayerIndex)InputManager.GetInstance().MasterIndex());
+                    GamerHelper.GetSignedInGamer((Microsoft.Xna.Framework.PlayerIndex)InputManager.GetInstance().MasterIndex());
 
                     Microsoft.Xna.Framework.GamerServices.FriendCollection players = null;
-                    Microsoft.Xna.Framework.GamerServices.Guide.ShowComposeMessage((PlayerIndex)InputManager.GetInstance().MasterIndex(), "Hey, I just played this game - Carcophony, it's awsome. You should try it!", players);
+                    Microsoft.Xna.Framework.GamerServices.Guide.ShowComposeMessage((Microsoft.Xna.Framework.PlayerIndex)InputManager.GetInstance().MasterIndex(), "Hey, I just played this game - Carcophony, it's awsome. You should try it!", players);
                 }
                 catch (Exception e)
                 {

@@ -1,5 +1,3 @@
-using Microsoft.Xna.Framework;
-
 namespace LorvoTec
 {
     //! piecewise linear table of length along a Curve2, to turn a distance travelled into the
@@ -22,13 +20,9 @@ namespace LorvoTec
         //! measure a curve
         public void SetCurve(Curve2 Curve)
         {
-            Vector2 Last = Curve.GetPoint(0.0f);
-            m_Lengths[0] = 0.0f;
             for (int i = 1; i <= m_Samples; i++)
             {
-                Vector2 Point = Curve.GetPoint((float)i / m_Samples);
-                m_Lengths[i] = m_Lengths[i - 1] + (Point - Last).Length();
-                Last = Point;
+                m_Lengths[i] = m_Lengths[i - 1] + Curve.GetLength((float)(i - 1) / m_Samples, (float)i / m_Samples, 1);
             }
         }
 

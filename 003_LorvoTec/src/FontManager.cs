@@ -10,9 +10,6 @@ namespace LorvoTec
         //! singleton
         static FontManager Inst;
 
-        //! content the fonts come from
-        ContentManager m_Content;
-
         //! registered fonts
         Dictionary<FontEnum, SpriteFont> m_Fonts;
 
@@ -32,10 +29,9 @@ namespace LorvoTec
             m_Fonts = new Dictionary<FontEnum, SpriteFont>();
         }
 
-        //! init with the content manager
+        //! nothing to set up: the fonts come in through AddFont
         public void Initialise(ContentManager Content)
         {
-            m_Content = Content;
         }
 
         //! register a font; a second font under the same name replaces the first

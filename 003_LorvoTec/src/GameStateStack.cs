@@ -61,12 +61,6 @@ namespace LorvoTec
             RequestExit = false;
         }
 
-        //! the game's type provider
-        public TypeProvider GetTypeProvider()
-        {
-            return m_TypeProvider;
-        }
-
         //! the game's event provider
         public CustomEventProvider GetEventProvider()
         {

@@ -31,7 +31,7 @@ namespace LorvoTec
         //! the score lists
         public PoolAllocator<List<Highscore>> m_ListPool;
 
-        //! exchanges with other consoles
+        //! exchanges with other consoles, shown by the debug screen: none, as exchanging is not rebuilt
         public int TotalExchanges;
 
         //! scores per leaderboard, in rank order

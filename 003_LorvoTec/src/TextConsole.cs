@@ -74,7 +74,7 @@ namespace LorvoTec
         //! draw the lines top-left, oldest first, when active
         public void Draw(SpriteBatch Batch)
         {
-            if (!Active || m_Font == null)
+            if (!Active)
                 return;
             lock (m_Lines)
             {

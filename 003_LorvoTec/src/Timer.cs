@@ -25,9 +25,7 @@ namespace LorvoTec
         //! how far through, 0 to 1
         public float Progress()
         {
-            if (m_Elapsed >= m_Length)
-                return 1.0f;
-            return m_Elapsed / m_Length;
+            return IsFinished() ? 1.0f : m_Elapsed / m_Length;
         }
 
         //! whether the length has been reached
@@ -39,17 +37,13 @@ namespace LorvoTec
         //! seconds counted, up to the length
         public float TimeElapsed()
         {
-            if (m_Elapsed >= m_Length)
-                return m_Length;
-            return m_Elapsed;
+            return IsFinished() ? m_Length : m_Elapsed;
         }
 
         //! seconds to go, down to 0
         public float TimeLeft()
         {
-            if (m_Elapsed >= m_Length)
-                return 0.0f;
-            return m_Length - m_Elapsed;
+            return m_Length - TimeElapsed();
         }
     }
 }

@@ -43,10 +43,7 @@ namespace LorvoTec
         //! how far through the whole envelope, 0 to 1
         public float Progress()
         {
-            float total = m_Attack + m_Sustain + m_Release;
-            if (m_Elapsed >= total)
-                return 1.0f;
-            return m_Elapsed / total;
+            return IsFinished() ? 1.0f : m_Elapsed / (m_Attack + m_Sustain + m_Release);
         }
 
         //! whether all three phases are over

@@ -6,15 +6,35 @@ using Xunit;
 
 namespace GreenLight.Tests
 {
-    // A state that notes its init, updates and shutdown in a shared log, and can queue a request.
+    // A state that notes its updates and shutdown in a shared log, counts its inits and the errors
+    // it hears of, and can push a state during its update.
     class CoreTestState : GameState
     {
         public static List<string> Log = new List<string>();
-        public string Name = "created";
-        public int Inits;
-        public bool QueueOnce;
-        public GameStateStackRequest Queued;
-        public int InputErrors;
+        public string Name;
+        public int Inits, InputErrors, StorageErrors;
+        public GameState PushOnce;
+
+        public CoreTestState(string name)
+        {
+            Name = name;
+        }
+
+        // An empty stack and log.
+        public static GameStateStack NewStack()
+        {
+            GameStateStack.GetInstance().Initialise(null, null, null, null);
+            Log.Clear();
+            return GameStateStack.GetInstance();
+        }
+
+        public static void Request(GameStateAction action, GameState state)
+        {
+            GameStateStackRequest r;
+            r.State = state;
+            r.Action = action;
+            GameStateStack.GetInstance().AddCommand(r);
+        }
 
         protected override void DoInit()
         {
@@ -24,10 +44,10 @@ namespace GreenLight.Tests
         public override void Update(float fDeltaTime)
         {
             Log.Add(Name);
-            if (QueueOnce)
+            if (PushOnce != null)
             {
-                QueueOnce = false;
-                GameStateStack.GetInstance().AddCommand(Queued);
+                Request(GameStateAction.Push, PushOnce);
+                PushOnce = null;
             }
         }
 
@@ -40,49 +60,16 @@ namespace GreenLight.Tests
         {
             InputErrors++;
         }
-    }
 
-    class CoreTestTypes : TypeProvider
-    {
-        public override Type FindType(string classname)
+        public override void OnStorageManagerError()
         {
-            return Type.GetType(classname);
-        }
-    }
-
-    class CoreTestEvents : CustomEventProvider
-    {
-        public override void Trigger(string EventName)
-        {
+            StorageErrors++;
         }
     }
 
     // The state stack and its requests, timers, string formatting, pools and the thread manager.
     public class EngineCoreTests
     {
-        static GameStateStack NewStack()
-        {
-            GameStateStack stack = GameStateStack.GetInstance();
-            stack.Initialise(null, null, new CoreTestTypes(), new CoreTestEvents());
-            CoreTestState.Log.Clear();
-            return stack;
-        }
-
-        static CoreTestState State(string name)
-        {
-            CoreTestState s = new CoreTestState();
-            s.Name = name;
-            return s;
-        }
-
-        static void Request(GameStateStack stack, GameStateAction action, GameState state)
-        {
-            GameStateStackRequest r;
-            r.State = state;
-            r.Action = action;
-            stack.AddCommand(r);
-        }
-
         // Runs one Update and returns the states updated, bottom first, and the shutdowns before them.
         static string Step(GameStateStack stack)
         {
@@ -91,76 +78,54 @@ namespace GreenLight.Tests
             return string.Join(",", CoreTestState.Log);
         }
 
-        [Fact]
-        public void FiveActionsChangeTheStackInOrder()
+        static void Request(GameStateAction action, string name)
         {
-            GameStateStack stack = NewStack();
-            CoreTestState a = State("a"), b = State("b"), c = State("c");
-            Request(stack, GameStateAction.Push, a);
-            Request(stack, GameStateAction.Push, b);
-            Assert.Equal("", string.Join(",", CoreTestState.Log));
-            Assert.Equal("a,b", Step(stack));
-            Assert.True(stack.IsTop(b) && !stack.IsTop(a));
-
-            Request(stack, GameStateAction.Pop, null);
-            Assert.Equal("shutdown b,a", Step(stack));
-            Assert.True(stack.IsTop(a));
-
-            Request(stack, GameStateAction.Replace, c);
-            Assert.Equal("shutdown a,c", Step(stack));
-
-            Request(stack, GameStateAction.Push, State("d"));
-            Request(stack, GameStateAction.Push, State("e"));
-            Request(stack, GameStateAction.DestroyToRoot, null);
-            Assert.Equal("shutdown e,shutdown d,c", Step(stack));
-
-            Request(stack, GameStateAction.Push, State("f"));
-            Request(stack, GameStateAction.ClearAndPush, State("g"));
-            Assert.Equal("shutdown f,shutdown c,g", Step(stack));
-
-            // A state brought in again is not set up again.
-            Assert.Equal(1, c.Inits);
-            Request(stack, GameStateAction.Push, c);
-            Step(stack);
-            Assert.Equal(1, c.Inits);
+            CoreTestState.Request(action, name == null ? null : new CoreTestState(name));
         }
 
         [Fact]
-        public void CreateStateFindsTheClassByFullName()
+        public void FiveActionsChangeTheStackInOrder()
         {
-            GameStateStack stack = NewStack();
-            GameState created = stack.CreateState("GreenLight.Tests.CoreTestState");
-            Assert.IsType<CoreTestState>(created);
+            GameStateStack stack = CoreTestState.NewStack();
+            CoreTestState a = new CoreTestState("a"), b = new CoreTestState("b"), c = new CoreTestState("c");
+            CoreTestState.Request(GameStateAction.Push, a);
+            CoreTestState.Request(GameStateAction.Push, b);
+            Assert.Empty(CoreTestState.Log);
+            Assert.Equal("a,b", Step(stack));
+            Assert.True(stack.IsTop(b) && !stack.IsTop(a));
+
+            Request(GameStateAction.Pop, null);
+            Assert.Equal("shutdown b,a", Step(stack));
+            Assert.True(stack.IsTop(a));
+
+            CoreTestState.Request(GameStateAction.Replace, c);
+            Assert.Equal("shutdown a,c", Step(stack));
+
+            Request(GameStateAction.Push, "d");
+            Request(GameStateAction.Push, "e");
+            Request(GameStateAction.DestroyToRoot, null);
+            Assert.Equal("shutdown e,shutdown d,c", Step(stack));
+
+            Request(GameStateAction.Push, "f");
+            Request(GameStateAction.ClearAndPush, "g");
+            Assert.Equal("shutdown f,shutdown c,g", Step(stack));
+
+            // A state brought in again is not set up again.
+            CoreTestState.Request(GameStateAction.Push, c);
+            Step(stack);
+            Assert.Equal(1, c.Inits);
         }
 
         [Fact]
         public void RequestQueuedDuringUpdateIsCarriedOutOnTheNext()
         {
-            GameStateStack stack = NewStack();
-            CoreTestState a = State("a");
-            a.QueueOnce = true;
-            a.Queued.State = State("late");
-            a.Queued.Action = GameStateAction.Push;
-            Request(stack, GameStateAction.Push, a);
+            GameStateStack stack = CoreTestState.NewStack();
+            CoreTestState a = new CoreTestState("a");
+            a.PushOnce = new CoreTestState("late");
+            CoreTestState.Request(GameStateAction.Push, a);
 
             Assert.Equal("a", Step(stack));
             Assert.Equal("a,late", Step(stack));
-        }
-
-        [Fact]
-        public void ReportedInputErrorReachesOnlyTheTopStateOnce()
-        {
-            GameStateStack stack = NewStack();
-            CoreTestState a = State("a"), b = State("b");
-            Request(stack, GameStateAction.Push, a);
-            Request(stack, GameStateAction.Push, b);
-            Step(stack);
-
-            stack.InputManagerError();
-            Step(stack);
-            Step(stack);
-            Assert.Equal(0, a.InputErrors);
-            Assert.Equal(1, b.InputErrors);
         }
 
         [Fact]

@@ -1,31 +1,15 @@
 using LorvoTec;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static GreenLight.Tests.GameDriver;
 
 namespace GreenLight.Tests
 {
-    // A state that counts the input errors it is told of.
-    class InputTestState : GameState
-    {
-        public int InputErrors;
-
-        public override void OnInputManagerError()
-        {
-            InputErrors++;
-        }
-    }
-
     // Input manager, pads, DPad repeat, gamers and player profiles.
     public class EngineInputTests
     {
-        static GamePadState Pad(params Buttons[] buttons)
-        {
-            return new GamePadState(Vector2.Zero, Vector2.Zero, 0.0f, 0.0f, buttons);
-        }
-
         // Every pad pulled, no master: the title screen's start.
         static InputManager Fresh()
         {
@@ -116,15 +100,12 @@ namespace GreenLight.Tests
         }
 
         [Fact]
-        public void PullingTheMasterPadTellsTheTopState()
+        public void PullingTheMasterPadTellsTheTopStateOnce()
         {
-            GameStateStack stack = GameStateStack.GetInstance();
-            stack.Initialise(null, null, null, null);
-            InputTestState state = new InputTestState();
-            GameStateStackRequest push = new GameStateStackRequest();
-            push.Action = GameStateAction.Push;
-            push.State = state;
-            stack.AddCommand(push);
+            GameStateStack stack = CoreTestState.NewStack();
+            CoreTestState bottom = new CoreTestState("bottom"), top = new CoreTestState("top");
+            CoreTestState.Request(GameStateAction.Push, bottom);
+            CoreTestState.Request(GameStateAction.Push, top);
             stack.Update(0.0f);
 
             InputManager input = Fresh();
@@ -133,8 +114,10 @@ namespace GreenLight.Tests
             GamePad.SetState(PlayerIndex.Three, new GamePadState());
             input.Update();
             stack.Update(0.0f);
+            stack.Update(0.0f);
             Assert.Equal(InputManagerState.ContDisconnect, input.State);
-            Assert.Equal(1, state.InputErrors);
+            Assert.Equal(0, bottom.InputErrors);
+            Assert.Equal(1, top.InputErrors);
 
             // Back, but not yet Start: still waiting. Start clears it.
             GamePad.SetState(PlayerIndex.Three, Pad());

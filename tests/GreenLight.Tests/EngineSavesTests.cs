@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using LorvoTec;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -27,48 +26,23 @@ namespace GreenLight.Tests
         }
     }
 
-    class SavesTestState : GameState
-    {
-        public int StorageErrors;
-
-        public override void OnStorageManagerError()
-        {
-            StorageErrors++;
-        }
-    }
-
     // Storage, hi-score tables, progress, achievements and the high-score component, each test on
     // its own XNA_STORAGE_ROOT.
     public class EngineSavesTests : IDisposable
     {
-        readonly string m_Root;
+        readonly DocFolder m_Docs = new DocFolder();
 
         public EngineSavesTests()
         {
-            m_Root = Path.Combine(Path.GetTempPath(), "glp-saves-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(m_Root, "Content", "Data"));
-            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", Path.Combine(m_Root, "Storage"));
-            PropertyDocCache.GetInstance().Initalise(new ContentManager(null, Path.Combine(m_Root, "Content")));
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", Path.Combine(m_Docs.Root, "Storage"));
             GameProgress.SetTitle("SavesTest", "ST");
             StorageManager.GetInstance().Init();
         }
 
         public void Dispose()
         {
-            Directory.Delete(m_Root, true);
-        }
-
-        // Writes Content/<name>.xml; the name is unique per test, as the cache outlives the test.
-        string WriteDoc(string xml)
-        {
-            string name = "Data\\Saves" + Guid.NewGuid().ToString("N");
-            File.WriteAllText(Path.Combine(m_Root, "Content", name.Replace('\\', '/') + ".xml"), xml);
-            return name;
-        }
-
-        string SavedFile(string name)
-        {
-            return Path.Combine(m_Root, "Storage", "SavesTest", name);
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", null);
+            m_Docs.Dispose();
         }
 
         [Fact]
@@ -78,7 +52,7 @@ namespace GreenLight.Tests
             SavesTestConsumer saved = new SavesTestConsumer();
             saved.Data = new byte[] { 1, 2, 3 };
             StorageManager.GetInstance().SaveStorage("Test.bin", saved);
-            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(SavedFile("Test.bin")));
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(m_Docs.Root, "Storage", "SavesTest", "Test.bin")));
 
             SavesTestConsumer loaded = new SavesTestConsumer();
             StorageManager.GetInstance().LoadStorage("Test.bin", loaded);
@@ -90,16 +64,10 @@ namespace GreenLight.Tests
         [Fact]
         public void StorageErrorReachesTheTopState()
         {
-            GameStateStack stack = GameStateStack.GetInstance();
-            stack.Initialise(null, null, null, null);
-            SavesTestState bottom = new SavesTestState();
-            SavesTestState top = new SavesTestState();
-            GameStateStackRequest r;
-            r.Action = GameStateAction.Push;
-            r.State = bottom;
-            stack.AddCommand(r);
-            r.State = top;
-            stack.AddCommand(r);
+            GameStateStack stack = CoreTestState.NewStack();
+            CoreTestState bottom = new CoreTestState("bottom"), top = new CoreTestState("top");
+            CoreTestState.Request(GameStateAction.Push, bottom);
+            CoreTestState.Request(GameStateAction.Push, top);
             stack.Update(0.1f);
 
             StorageManager.GetInstance().TriggerError = true;
@@ -115,7 +83,7 @@ namespace GreenLight.Tests
         [Fact]
         public void TableLoadsDefaultsTakesAScoreSortsCropsAndReloads()
         {
-            string defaults = WriteDoc("<Scores>" +
+            string defaults = m_Docs.Write("<Scores>" +
                 "<Entry><Name>Ann</Name><Score>300</Score><Data>3</Data></Entry>" +
                 "<Entry><Name>Bob</Name><Score>200</Score><Data>2</Data></Entry>" +
                 "<Entry><Name>Cy</Name><Score>100</Score><Data>0</Data></Entry>" +
@@ -147,7 +115,7 @@ namespace GreenLight.Tests
         [Fact]
         public void ProgressItemsUnlockButTheTrialKeepsThemLocked()
         {
-            string init = WriteDoc("<Progress>" +
+            string init = m_Docs.Write("<Progress>" +
                 "<Map1><Desc>first</Desc><DescInTrial>try it</DescInTrial><Trial>true</Trial></Map1>" +
                 "<Map2><TriggerDesc>play Map1</TriggerDesc><Locked>true</Locked><Trigger>Map1</Trigger></Map2>" +
                 "<Map3><Locked>true</Locked></Map3>" +

@@ -1,10 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using GreenLightProject.GameGraph;
 using GreenLightProject.Pack;
 using LorvoTec;
-using Microsoft.Xna.Framework.Content;
 using NodeGraphNS;
 using Xunit;
 
@@ -67,12 +64,11 @@ namespace GreenLight.Tests
         // The map doc read as the game reads a map, meshed into a game graph and routed.
         static GameNodeGraph LoadMap()
         {
-            string Root = Path.Combine(Path.GetTempPath(), "glp-rules-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(Root, "Data"));
-            File.WriteAllText(Path.Combine(Root, "Data", "RulesMap.xml"), Map);
-            PropertyDocCache.GetInstance().Initalise(new ContentManager(null, Root));
-            PropertyDoc Doc = PropertyDocCache.GetInstance().PropertyDoc("Data\\RulesMap");
-            Directory.Delete(Root, true);
+            PropertyDoc Doc;
+            using (DocFolder Docs = new DocFolder())
+            {
+                Doc = PropertyDocCache.GetInstance().PropertyDoc(Docs.Write(Map));
+            }
 
             // The mesh colours the roads with the profile's group colours.
             GameProfile.GetInstance();

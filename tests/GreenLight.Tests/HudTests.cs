@@ -1,15 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using GreenLightProject;
 using GreenLightProject.GameStates;
 using LorvoTec;
 using LorvoTec.Hud;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
+using static GreenLight.Tests.GameDriver;
 
 namespace GreenLight.Tests
 {
@@ -51,33 +50,21 @@ namespace GreenLight.Tests
             "<PanelProgress><Name>Volume</Name><Group>B</Group><Centre>640 500</Centre><Size>200 20</Size></PanelProgress>" +
             "</Page>";
 
-        readonly string m_Root;
+        readonly DocFolder m_Docs = new DocFolder();
 
         public HudTests()
         {
-            m_Root = Path.Combine(Path.GetTempPath(), "glp-hud-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(m_Root, "Data"));
-            ContentManager content = new ContentManager(null, m_Root);
-            PropertyDocCache.GetInstance().Initalise(content);
-            FontManager.GetInstance().AddFont(FontEnum.DEBUG, content.Load<SpriteFont>("DebugFont"));
+            FontManager.GetInstance().AddFont(FontEnum.DEBUG, m_Docs.Content.Load<SpriteFont>("DebugFont"));
         }
 
         public void Dispose()
         {
-            Directory.Delete(m_Root, true);
-        }
-
-        // Writes Content/<name>.xml; the name is unique per test, as the cache outlives the test.
-        string WriteDoc(string xml)
-        {
-            string name = "Data\\Hud" + Guid.NewGuid().ToString("N");
-            File.WriteAllText(Path.Combine(m_Root, name.Replace('\\', '/') + ".xml"), xml);
-            return name;
+            m_Docs.Dispose();
         }
 
         HudPage LoadPage(string xml)
         {
-            return HudPage.LoadFromDoc(PropertyDocCache.GetInstance().PropertyDoc(WriteDoc(xml)));
+            return HudPage.LoadFromDoc(PropertyDocCache.GetInstance().PropertyDoc(m_Docs.Write(xml)));
         }
 
         [Fact]
@@ -145,10 +132,10 @@ namespace GreenLight.Tests
         // Presses the buttons on pad Two for one frame, then releases them, updating the page each frame.
         static void Press(HudPage page, params Buttons[] buttons)
         {
-            GamePad.SetState(PlayerIndex.Two, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, buttons));
+            GamePad.SetState(PlayerIndex.Two, Pad(buttons));
             InputManager.GetInstance().Update();
             page.Update(0.016f);
-            GamePad.SetState(PlayerIndex.Two, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0));
+            GamePad.SetState(PlayerIndex.Two, Idle);
             InputManager.GetInstance().Update();
             page.Update(0.016f);
         }
@@ -157,7 +144,7 @@ namespace GreenLight.Tests
         public void MenuMovesOnDPadAndStartsStateAndEventOnA()
         {
             string probe = typeof(HudProbeState).AssemblyQualifiedName;
-            string list = WriteDoc(
+            string list = m_Docs.Write(
                 "<Menu>" +
                 "<Item><Text>first</Text><Push>" + probe + "</Push></Item>" +
                 "<Item><Text>versus</Text><Event>SeedVS</Event><Push>" + probe + "</Push></Item>" +
@@ -181,7 +168,7 @@ namespace GreenLight.Tests
             Assert.Equal("1", GameProgress.GetInstance().GetSessionItem("menulist::" + list));
 
             // Pad One is not the menu's pad.
-            GamePad.SetState(PlayerIndex.One, new GamePadState(Vector2.Zero, Vector2.Zero, 0, 0, Buttons.A));
+            GamePad.SetState(PlayerIndex.One, Pad(Buttons.A));
             InputManager.GetInstance().Update();
             page.Update(0.016f);
             Assert.Null(HudProbeState.Last);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using LorvoTec;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -26,26 +25,11 @@ namespace GreenLight.Tests
             "<Comment>not a node</Comment>" +
             "</NodeList></Map>";
 
-        readonly string m_Root;
-
-        public NodeGraphTests()
-        {
-            m_Root = Path.Combine(Path.GetTempPath(), "glp-nodegraph-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(m_Root, "Data"));
-            PropertyDocCache.GetInstance().Initalise(new ContentManager(null, m_Root));
-        }
+        readonly DocFolder m_Docs = new DocFolder();
 
         public void Dispose()
         {
-            Directory.Delete(m_Root, true);
-        }
-
-        // Writes Content/<name>.xml; the name is unique per test, as the cache outlives the test.
-        string WriteDoc(string xml)
-        {
-            string name = "Data\\Map" + Guid.NewGuid().ToString("N");
-            File.WriteAllText(Path.Combine(m_Root, name.Replace('\\', '/') + ".xml"), xml);
-            return name;
+            m_Docs.Dispose();
         }
 
         static NodeGraph LoadGraph(string docName)
@@ -59,7 +43,7 @@ namespace GreenLight.Tests
         [Fact]
         public void MapDocLoadsNodesAndResolvesLinks()
         {
-            NodeGraph graph = LoadGraph(WriteDoc(Map));
+            NodeGraph graph = LoadGraph(m_Docs.Write(Map));
 
             Assert.Equal(3, graph.Nodes().Count);
             Node centre = graph.FindByID(0), east = graph.FindByID(1), south = graph.FindByID(2);
@@ -79,7 +63,7 @@ namespace GreenLight.Tests
         [Fact]
         public void SaveThenLoadGivesTheSameNetwork()
         {
-            NodeGraph graph = LoadGraph(WriteDoc(Map));
+            NodeGraph graph = LoadGraph(m_Docs.Write(Map));
             PropertyNode saved = new PropertyNode();
             saved.SetName("NodeList");
             graph.Save(saved);
@@ -116,7 +100,7 @@ namespace GreenLight.Tests
         [Fact]
         public void LinkToMissingIdIsLoggedAndLeftUnset()
         {
-            string name = WriteDoc(
+            string name = m_Docs.Write(
                 "<Map><NodeList><Node><ID>3</ID><Links><Link><TargetID>99</TargetID></Link></Links></Node></NodeList></Map>");
             Lines log = new Lines();
             Trace.Listeners.Add(log);
@@ -135,15 +119,16 @@ namespace GreenLight.Tests
         [Fact]
         public void CacheGivesOneInstanceAndDoesNotCacheAMissingDoc()
         {
-            string name = WriteDoc(Map);
+            string name = m_Docs.Write(Map);
             Assert.Same(PropertyDocCache.GetInstance().PropertyDoc(name), PropertyDocCache.GetInstance().PropertyDoc(name));
 
-            string missing = "Data\\Missing" + Guid.NewGuid().ToString("N");
+            string id = "Missing" + Guid.NewGuid().ToString("N");
+            string missing = "Data\\" + id;
             Assert.Throws<ContentLoadException>(() => PropertyDocCache.GetInstance().PropertyDoc(missing));
             Assert.Null(PropertyDocCache.GetInstance().Find(missing));
 
             // Once the file exists, the same name loads.
-            File.WriteAllText(Path.Combine(m_Root, missing.Replace('\\', '/') + ".xml"), "<Doc><Value>7</Value></Doc>");
+            m_Docs.Write("<Doc><Value>7</Value></Doc>", id);
             Assert.Equal(7, PropertyDocCache.GetInstance().PropertyDoc(missing).GetRoot().FindChildByName("Value").GetInt());
         }
     }

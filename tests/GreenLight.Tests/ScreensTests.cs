@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using GreenLightProject;
@@ -29,6 +28,9 @@ namespace GreenLight.Tests
             Driver.Press(Buttons.A);
             Driver.Tick(1);
         }
+
+        // The unlock code (command 0, data "ul") packed with the key "green" as SimplePacker reads it.
+        const string Unlock = "v0e8";
 
         // Enters a code on the customise screen: X with both shoulders opens the keyboard.
         static void EnterCode(GameDriver Driver, string Code)
@@ -146,16 +148,6 @@ namespace GreenLight.Tests
             }
         }
 
-        // A code SimplePacker unpacks: command, data letters, then their sum, each shifted on by the key.
-        static string Pack(int Comm, string Data)
-        {
-            const string Alphabet = "0123456789abcdefghijklmnopqrstuvwxyz";
-            const string Key = "green";
-            int[] Values = new[] { Comm }.Concat(Data.Select(c => Alphabet.IndexOf(c))).ToArray();
-            Values = Values.Concat(new[] { Values.Sum() % Alphabet.Length }).ToArray();
-            return new string(Values.Select((v, i) => Alphabet[(v + Key[i % Key.Length]) % Alphabet.Length]).ToArray());
-        }
-
         [Fact]
         public void AWrongCodeLocksTheCodesAfterSixTries()
         {
@@ -173,11 +165,11 @@ namespace GreenLight.Tests
                 // After five the packed unlock code still works (Map4 opens in the full game);
                 // after a sixth wrong one it does nothing.
                 Guide.SimulateTrialMode = false;
-                EnterCode(Driver, Pack(0, "ul"));
+                EnterCode(Driver, Unlock);
                 Assert.True(GameProgress.GetInstance().IsItemAvailable("Map4"));
                 GameProgress.GetInstance().LoadInital("Data\\ProgressDataInit");
                 EnterCode(Driver, "nope");
-                EnterCode(Driver, Pack(0, "ul"));
+                EnterCode(Driver, Unlock);
                 Assert.False(GameProgress.GetInstance().IsItemAvailable("Map4"));
             }
         }
@@ -187,32 +179,25 @@ namespace GreenLight.Tests
         {
             using (GameDriver Driver = new GameDriver())
             {
-                try
-                {
-                    // Player1 is no admin: dbg does nothing.
-                    Open(Driver, Customise);
-                    EnterCode(Driver, "dbg");
-                    Driver.Press(Buttons.A);
-                    Assert.False(Debug.GetInstance().Active);
+                // Player1 is no admin: dbg does nothing.
+                Open(Driver, Customise);
+                EnterCode(Driver, "dbg");
+                Driver.Press(Buttons.A);
+                Assert.False(Debug.GetInstance().Active);
 
-                    // An admin gamertag signed in to Live: dbg opens the debug menu, where A
-                    // switches the debug console on and off, and B closes it.
-                    SignedInGamer.SimulateSignIn(PlayerIndex.One, "AdminGamerTwo", true);
-                    EnterCode(Driver, "dbg");
-                    Driver.Press(Buttons.A);
-                    Assert.True(Debug.GetInstance().Active);
-                    Driver.Press(Buttons.A);
-                    Assert.False(Debug.GetInstance().Active);
-                    Driver.Press(Buttons.B);
-                    Driver.Tick(1);
-                    Vector4 Colour = GameProfile.GroupColor(0);
-                    Driver.Press(Buttons.DPadDown);
-                    Assert.NotEqual(Colour, GameProfile.GroupColor(0));
-                }
-                finally
-                {
-                    SignedInGamer.SimulateSignOut(PlayerIndex.One);
-                }
+                // An admin gamertag signed in to Live: dbg opens the debug menu, where A switches
+                // the debug console on and off, and B goes back to customise.
+                SignedInGamer.SimulateSignIn(PlayerIndex.One, "AdminGamerTwo", true);
+                EnterCode(Driver, "dbg");
+                Driver.Press(Buttons.A);
+                Assert.True(Debug.GetInstance().Active);
+                Driver.Press(Buttons.A);
+                Assert.False(Debug.GetInstance().Active);
+                Driver.Press(Buttons.B);
+                Driver.Tick(1);
+                Vector4 Colour = GameProfile.GroupColor(0);
+                Driver.Press(Buttons.DPadDown);
+                Assert.NotEqual(Colour, GameProfile.GroupColor(0));
             }
         }
 
@@ -279,34 +264,16 @@ namespace GreenLight.Tests
         [InlineData(Buttons.X, StorageState.NoStorage)]
         public void NoStorageAsksToSelectOrGoOnWithout(Buttons Button, StorageState Result)
         {
-            string Storage = Path.Combine(Path.GetTempPath(), "glp-screens-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", Storage);
-            GamePad.SetState(PlayerIndex.One, GameDriver.Idle);
             Guide.SimulateNoStorageDevice = true;
-            try
+            using (GameDriver Driver = new GameDriver(false))
             {
-                GLPMain Game = new GLPMain();
-                Game.IsFixedTimeStep = true;
-                Game.Tick();
-                Game.Tick();
+                Driver.Tick(1);
                 Assert.Equal(StorageState.NoStorageError, StorageManager.GetInstance().State);
 
                 Guide.SimulateNoStorageDevice = false;
-                GamePad.SetState(PlayerIndex.One, new GamePadState(Vector2.Zero, Vector2.Zero, 0.0f, 0.0f, Button));
-                Game.Tick();
-                Game.Tick();
-                Game.Tick();
+                GamePad.SetState(PlayerIndex.One, GameDriver.Pad(Button));
+                Driver.Tick(3);
                 Assert.Equal(Result, StorageManager.GetInstance().State);
-            }
-            finally
-            {
-                Guide.SimulateNoStorageDevice = false;
-                GamePad.SetState(PlayerIndex.One, new GamePadState());
-                Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", null);
-                if (Directory.Exists(Storage))
-                {
-                    Directory.Delete(Storage, true);
-                }
             }
         }
     }

@@ -1,17 +1,33 @@
-using System;
-using System.IO;
-using System.Threading;
+using System.Linq;
 using GreenLightProject;
 using GreenLightProject.GameGraph;
 using GreenLightProject.GameStates;
 using LorvoTec;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace GreenLight.Tests
 {
-    // Reaches the survival state's protected wave members.
+    // A survival round with its protected waves, world and game-over flag in sight.
     class SurvivalProbe : GameStateGreenSurvival
     {
+        public GameWorld World
+        {
+            get { return m_WorldList[0]; }
+        }
+
+        public int WaveNumber
+        {
+            get { return m_Wave; }
+        }
+
+        public bool Over
+        {
+            get { return m_GameOver; }
+        }
+
         public string Load(PropertyNode Root)
         {
             return LoadBasicSurvivalData(Root);
@@ -22,11 +38,6 @@ namespace GreenLight.Tests
             return Wave(n);
         }
 
-        public GameWorld World
-        {
-            get { return m_WorldList[0]; }
-        }
-
         // The next update starts the next wave.
         public void EndCoolDown()
         {
@@ -35,41 +46,25 @@ namespace GreenLight.Tests
         }
     }
 
-    // Runs after the commands queued before it, so it marks the end of the start-up load.
-    class SurvivalLoadDone : ThreadCommand
-    {
-        public ManualResetEventSlim Done = new ManualResetEventSlim();
-
-        public override void Execute()
-        {
-            Done.Set();
-            base.Execute();
-        }
-    }
-
-    // Single-player survival: the party, the waves of the survival doc, and their road changes.
+    // Single-player survival: the party, the waves of the survival doc and their road changes,
+    // and a round played from the main menu to the saved hi-score table.
     public class SurvivalTests
     {
-        // A wave with the given keys and values, e.g. WaveNode("Cars", 5).
-        static PropertyNode WaveNode(params object[] Keys)
-        {
-            PropertyNode Wave = new PropertyNode();
-            Wave.SetName("Wave");
-            for (int i = 0; i < Keys.Length; i += 2)
-            {
-                Wave.AddStringChild((string)Keys[i], Keys[i + 1].ToString());
-            }
-            return Wave;
-        }
-
-        static PropertyNode SurvivalDoc(params PropertyNode[] Waves)
+        // A survival doc on Design1 whose waves hold the given keys and values.
+        static PropertyNode SurvivalDoc(params object[][] Waves)
         {
             PropertyNode Root = new PropertyNode();
             Root.AddStringChild("MapName", "Data\\Design1");
             PropertyNode List = new PropertyNode();
             List.SetName("Waves");
-            foreach (PropertyNode Wave in Waves)
+            foreach (object[] Keys in Waves)
             {
+                PropertyNode Wave = new PropertyNode();
+                Wave.SetName("Wave");
+                for (int i = 0; i < Keys.Length; i += 2)
+                {
+                    Wave.AddStringChild((string)Keys[i], Keys[i + 1].ToString());
+                }
                 List.AddChild(Wave);
             }
             Root.AddChild(List);
@@ -96,10 +91,9 @@ namespace GreenLight.Tests
         public void WavesLoadFromTheDocAndTheLastRepeats()
         {
             SurvivalProbe Probe = new SurvivalProbe();
-
             string Map = Probe.Load(SurvivalDoc(
-                WaveNode("Cars", 5, "SpawnInterval", 2, "DisableLinkFromID", 1, "DisableLinkToID", 2),
-                WaveNode("Cars", 8)));
+                new object[] { "Cars", 5, "SpawnInterval", 2, "DisableLinkFromID", 1, "DisableLinkToID", 2 },
+                new object[] { "Cars", 8 }));
 
             Assert.Equal("Data\\Design1", Map);
             Assert.Equal(5, Probe.WaveAt(0).Cars);
@@ -113,64 +107,128 @@ namespace GreenLight.Tests
         [Fact]
         public void AWavesRoadClosureAndOpeningReachTheWorld()
         {
-            string Storage = Path.Combine(Path.GetTempPath(), "glp-survival-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", Storage);
-            try
+            using (GameDriver Driver = new GameDriver(false))
             {
-                GLPMain Game = new GLPMain();
-                Game.IsFixedTimeStep = true;
-                Game.Tick();
-                SurvivalLoadDone Load = new SurvivalLoadDone();
-                ThreadManager.GetInstance().AddCommand(Load);
-                Assert.True(Load.Done.Wait(TimeSpan.FromSeconds(30)));
-
+                Driver.WaitThreads();
                 GameStateGreenSurvival.SeedSingle();
                 GameStateGreenSurvival.SurvivalDataFile = "Data\\SurvivalData1";
                 GameStateGreenSurvival.SurvivalTable = GLPMain.GetGameDataList()[0].HiScoreTable;
                 SurvivalProbe Probe = new SurvivalProbe();
-                GameStateStackRequest Request;
-                Request.State = Probe;
-                Request.Action = GameStateAction.ClearAndPush;
-                GameStateStack.GetInstance().AddCommand(Request);
-                Game.Tick();
+                Driver.Start(Probe, GameStateAction.ClearAndPush);
 
                 // A road between two junctions: wave 1 closes it and wave 2 opens it again.
-                GameNodeLink Road = null;
-                int From = -1;
-                foreach (GameNode Node in Probe.World.GameGraph.Nodes())
-                {
-                    foreach (GameNodeLink Link in Node.m_Links)
-                    {
-                        if (!Node.IsTerminal() && !Link.DestNode.IsTerminal())
-                        {
-                            Road = Link;
-                            From = Node.ID();
-                        }
-                    }
-                }
+                GameNode From = Probe.World.GameGraph.Nodes().Cast<GameNode>().Last(n => !n.IsTerminal()
+                    && n.m_Links.Any(l => !l.DestNode.IsTerminal()));
+                GameNodeLink Road = From.m_Links.Last(l => !l.DestNode.IsTerminal());
                 int To = Road.DestNode.ID();
                 Probe.Load(SurvivalDoc(
-                    WaveNode("Cars", 1, "SpawnInterval", 1, "BonusTime", 10, "DisableLinkFromID", From, "DisableLinkToID", To),
-                    WaveNode("EnableLinkFromID", From, "EnableLinkToID", To)));
+                    new object[] { "Cars", 1, "SpawnInterval", 1, "BonusTime", 10, "DisableLinkFromID", From.ID(), "DisableLinkToID", To },
+                    new object[] { "EnableLinkFromID", From.ID(), "EnableLinkToID", To }));
 
                 Probe.EndCoolDown();
-                for (int i = 0; i < 200; i++)
-                {
-                    Game.Tick();
-                }
+                Driver.Tick(200);
                 Assert.False(Road.Active);
-
                 Probe.EndCoolDown();
-                Game.Tick();
+                Driver.Tick(1);
                 Assert.True(Road.Active);
             }
-            finally
+        }
+
+        // A car at a red entrance of the selected light, found as the round plays.
+        static Entity CarAtRed(GameWorld World)
+        {
+            float Spread;
+            Vector2 Selected = World.TrafficManager.GetSelectedPos(out Spread);
+            foreach (GameNode Node in World.GameGraph.Nodes())
             {
-                Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", null);
-                if (Directory.Exists(Storage))
+                foreach (GameNodeLink Link in Node.m_Links)
                 {
-                    Directory.Delete(Storage, true);
+                    Entity Front = Link.Entities().OrderBy(e => e.LinkDistance()).LastOrDefault();
+                    if (Link.DestNode.Position() == Selected && !Link.DestNode.IsGreenForSource(Node)
+                        && Front != null && !Front.IsMoving())
+                    {
+                        return Front;
+                    }
                 }
+            }
+            return null;
+        }
+
+        [Fact]
+        public void ARoundFromTheMenuEndsInANamedAndSavedHiScore()
+        {
+            using (GameDriver Driver = new GameDriver())
+            {
+                // Single player opens the map lobby on map 3; map 1 (two to the left) is closed in the trial.
+                Driver.Press(Buttons.A);
+                Driver.TickUntil(() => GameDriver.Presence() == GamerPresenceMode.SurvivalMode, 10);
+                GameStateGreenSurvival.SurvivalDataFile = null;
+                Driver.Press(Buttons.DPadLeft);
+                Driver.Press(Buttons.DPadLeft);
+                Driver.Press(Buttons.A);
+                Assert.Null(GameStateGreenSurvival.SurvivalDataFile);
+                Guide.SimulateTrialMode = false;
+                Driver.Press(Buttons.A);
+                Driver.Tick(60);
+                Assert.Equal("Data\\SurvivalData1", GameStateGreenSurvival.SurvivalDataFile);
+                Assert.Equal(1, GameStateGreenSurvival.SurvivalMapIndex);
+                SurvivalProbe Round = new SurvivalProbe();
+                Driver.Start(Round);
+                GameWorld World = Round.World;
+
+                // A car held at red goes on once A turns its entrance green; the DPad selects another light.
+                Entity Car = null;
+                Driver.TickUntil(() => (Car = CarAtRed(World)) != null, 7200);
+                GameNodeLink Road = Car.Link();
+                Driver.Tick(30);
+                Assert.Same(Road, Car.Link());
+                for (int i = 0; i < 4 && Car.Link() == Road; i++)
+                {
+                    Driver.Press(Buttons.A);
+                    Driver.Tick(60);
+                }
+                Assert.NotSame(Road, Car.Link());
+                float Spread;
+                Vector2 Light = World.TrafficManager.GetSelectedPos(out Spread);
+                Driver.Press(Buttons.DPadRight);
+                Assert.NotEqual(Light, World.TrafficManager.GetSelectedPos(out Spread));
+
+                // Wave 1 ends (ambulance bonus, cool-down) and wave 2 begins; Start pauses and resumes.
+                Driver.TickUntil(() => Round.WaveNumber >= 2, 3600);
+                Driver.Press(Buttons.Start);
+                Driver.Tick(1);
+                Assert.Equal((GamerPresenceMode)46, GameDriver.Presence());
+                Driver.Press(Buttons.Start);
+
+                // The queues overflow (the game's own spawning, far faster than any wave): game over,
+                // A (after its fade) opens name entry, Y the keyboard, Start saves the table.
+                for (int i = 0; i < 80; i++)
+                {
+                    World.SpawnToQueue();
+                }
+                Driver.TickUntil(() => Round.Over, 3600);
+                Driver.TickUntil(() =>
+                {
+                    Driver.Press(Buttons.A);
+                    Driver.Tick(30);
+                    return GameDriver.Presence() == GamerPresenceMode.GameOver;
+                }, 20);
+                Driver.Press(Buttons.Y);
+                Driver.Press(Buttons.Start);
+                Driver.WaitThreads();
+                Driver.TickUntil(() => GameDriver.Presence() == GamerPresenceMode.AtMenu, 10);
+
+                HighScoreTableEntry Entry = GameStateHiScores.m_LastEntry;
+                Assert.Equal(PlayerProfileManager.GetInstance().Profile(0).Name, Entry.Name);
+                Assert.True(Entry.Data >= 2);
+                HighScoreTableSimple Table = GLPMain.GetHiScoreTable("Survival1");
+                Table.Load();
+                Assert.Contains(Enumerable.Range(0, Table.Count()).Select(i => Table.Entry(i)),
+                    e => e.Name == Entry.Name && e.Score == Entry.Score && e.Data == Entry.Data);
+
+                // The log book holds the round: player, wave reached, score, map 1.
+                LogBookEntry Last = Driver.LastLog();
+                Assert.Equal(new object[] { Entry.Name, Entry.Data, Entry.Score, 1 }, new object[] { Last.User, Last.Wave, Last.Score, Last.Map });
             }
         }
     }

@@ -35,13 +35,8 @@ namespace GreenLight.Tests
             {
                 StartTutorial(Driver);
 
-                // The menu's tutorial is restarted as one the test can see into.
                 TutorialProbe Tutorial = new TutorialProbe();
-                GameStateStackRequest Request;
-                Request.State = Tutorial;
-                Request.Action = GameStateAction.Replace;
-                GameStateStack.GetInstance().AddCommand(Request);
-                Driver.Tick(1);
+                Driver.Start(Tutorial);
 
                 // Welcome waits for A, with the pad off the light; A brings the ring and the next hint.
                 Driver.TickUntil(() => Tutorial.Shows("PressA"), 300);

@@ -147,8 +147,7 @@ namespace GreenLightProject.GameStates
                 GameStateStack.GetInstance().AddCommand(Request);
 
                 GameStateHiScores HiScoreState = m_HiScoreState;
-                // m_MyEntry is passed as it stands. It stays null unless something outside this
-                // file sets it.
+                // The ended game set the entry and made the scores screen (table, stats).
                 HiScoreState.m_CurrentEntry = m_MyEntry;
                 HiScoreState.m_CurrentTableName = m_HiScoreTableName;
                 Request.State = HiScoreState;

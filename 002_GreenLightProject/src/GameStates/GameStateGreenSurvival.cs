@@ -218,9 +218,6 @@ namespace GreenLightProject.GameStates
             // GameStateGreen draws the page (not while paused or in menu mode) and shuts it down.
             m_Hud = m_HudPage;
             m_PresenceUpdateTimer = new Timer(15.0f);
-            m_GameOverMusic = false;
-            m_BackDropFraction = 0.0f;
-            m_NextAmb = 0;
             UpdatePresence();
             base.DoInit();
         }
@@ -549,8 +546,6 @@ namespace GreenLightProject.GameStates
                     AudioManager.GetInstance().PlayFX("Zoom");
                 }
             }
-
-            UpdatePresence();
         }
 
         /// <summary>

@@ -247,8 +247,8 @@ namespace GreenLightProject.GameStates
             m_HudPage.Draw(m_SpriteBatch, 1.0f);
             m_SpriteBatch.End();
 			
-	            // Bloom pass: bright parts go to SWAP3, are blurred in SWAP, and are added over a
-	            // copy of the resolved scene, which is then copied back into RT_RESOLVE.
+	            // Bloom pass: bright parts go to HalfA, are blurred in QuarterA, and are added over a
+	            // copy of the resolved scene, which is then copied back into Main.
 	            RenderTarget2D Scene = RenderTargetManager.GetInstance().Target(RT.Main);
 	            RenderTarget2D SceneSwap = RenderTargetManager.GetInstance().Target(RT.HalfA);
 

@@ -431,7 +431,7 @@ namespace GreenLightProject.GameStates
 							GameStateStackRequest		Request;
 
 							Request.State = TitleScreen;
-							// ClearPrevious with the title screen, then a push of the scores
+							// ClearAndPush with the title screen, then a push of the scores
 							// screen, leaves title then scores on the stack.
 							Request.Action = GameStateAction.ClearAndPush;
 							GameStateStack.GetInstance().AddCommand(Request);

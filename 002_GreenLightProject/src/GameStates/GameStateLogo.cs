@@ -58,7 +58,7 @@ namespace GreenLightProject.GameStates
 
 		public override void Update( float fDeltaTime )
 		{
-			// While a storage error is shown, the intro pauses and does not move on.
+			// While a storage error is shown or a device is awaited, the intro pauses.
 			if ( StorageManager.GetInstance().State == StorageState.NoStorageError
 				|| StorageManager.GetInstance().State == StorageState.Wait )
 				return;

@@ -5,17 +5,8 @@ namespace Microsoft.Xna.Framework.Content
 {
     public class ContentLoadException : Exception
     {
-        public ContentLoadException()
-        {
-        }
-
         public ContentLoadException(string message)
             : base(message)
-        {
-        }
-
-        public ContentLoadException(string message, Exception innerException)
-            : base(message, innerException)
         {
         }
     }

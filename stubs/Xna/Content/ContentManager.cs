@@ -7,23 +7,16 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework.Content
 {
-    public class ContentManager : IDisposable
+    public class ContentManager
     {
         Dictionary<string, object> m_Loaded = new Dictionary<string, object>();
         object m_Lock = new object();
 
-        public ContentManager(IServiceProvider serviceProvider)
-            : this(serviceProvider, "")
-        {
-        }
-
+        //! the stand-in needs no services
         public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
         {
-            ServiceProvider = serviceProvider;
             RootDirectory = rootDirectory;
         }
-
-        public IServiceProvider ServiceProvider { get; private set; }
 
         //! relative to the program's folder
         public string RootDirectory { get; set; }
@@ -37,10 +30,6 @@ namespace Microsoft.Xna.Framework.Content
                 object loaded;
                 if (m_Loaded.TryGetValue(name, out loaded))
                 {
-                    if (!(loaded is T))
-                    {
-                        throw new ContentLoadException("Error loading \"" + assetName + "\". It was already loaded as " + loaded.GetType().Name + ", not " + typeof(T).Name + ".");
-                    }
                     return (T)loaded;
                 }
                 T asset = ReadAsset<T>(name, assetName);
@@ -49,46 +38,23 @@ namespace Microsoft.Xna.Framework.Content
             }
         }
 
-        public virtual void Unload()
-        {
-            lock (m_Lock)
-            {
-                foreach (object asset in m_Loaded.Values)
-                {
-                    IDisposable disposable = asset as IDisposable;
-                    if (disposable != null)
-                    {
-                        disposable.Dispose();
-                    }
-                }
-                m_Loaded.Clear();
-            }
-        }
-
-        public void Dispose()
-        {
-            Unload();
-        }
-
         T ReadAsset<T>(string name, string assetName)
         {
             // Textures, fonts and shaders need no file.
-            if (typeof(T) == typeof(Texture2D) || typeof(T) == typeof(Texture))
+            if (typeof(T) == typeof(Texture2D))
             {
-                Texture2D texture = new Texture2D(Device(), Texture2D.PlaceholderSize, Texture2D.PlaceholderSize);
-                texture.Name = name;
-                return (T)(object)texture;
+                return (T)(object)new Texture2D(Texture2D.PlaceholderSize, Texture2D.PlaceholderSize);
             }
             if (typeof(T) == typeof(SpriteFont))
             {
-                return (T)(object)new SpriteFont(name);
+                return (T)(object)new SpriteFont();
             }
             if (typeof(T) == typeof(Effect))
             {
-                return (T)(object)new Effect(Device(), name);
+                return (T)(object)new Effect();
             }
 
-            string path = Path.Combine(AppContext.BaseDirectory, RootDirectory ?? "", name + ".xml");
+            string path = Path.Combine(AppContext.BaseDirectory, RootDirectory, name + ".xml");
             if (!File.Exists(path))
             {
                 throw new ContentLoadException("Error loading \"" + assetName + "\". File not found: " + path);
@@ -98,32 +64,11 @@ namespace Microsoft.Xna.Framework.Content
             {
                 throw new ContentLoadException("Error loading \"" + assetName + "\". Cannot find ContentTypeReader for " + typeof(T).FullName + ".");
             }
-            try
+            using (FileStream stream = File.OpenRead(path))
+            using (ContentReader input = new ContentReader(stream))
             {
-                using (FileStream stream = File.OpenRead(path))
-                using (ContentReader input = new ContentReader(this, stream, assetName))
-                {
-                    return reader.Read(input, default(T));
-                }
+                return reader.Read(input, default(T));
             }
-            catch (ContentLoadException)
-            {
-                throw;
-            }
-            catch (Exception e)
-            {
-                throw new ContentLoadException("Error loading \"" + assetName + "\". " + e.Message, e);
-            }
-        }
-
-        GraphicsDevice Device()
-        {
-            if (ServiceProvider == null)
-            {
-                return null;
-            }
-            IGraphicsDeviceService service = ServiceProvider.GetService(typeof(IGraphicsDeviceService)) as IGraphicsDeviceService;
-            return service != null ? service.GraphicsDevice : null;
         }
 
         //! the first concrete ContentTypeReader<T> subclass in the loaded assemblies

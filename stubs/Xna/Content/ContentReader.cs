@@ -5,14 +5,9 @@ namespace Microsoft.Xna.Framework.Content
 {
     public sealed class ContentReader : BinaryReader
     {
-        internal ContentReader(ContentManager contentManager, Stream input, string assetName)
+        internal ContentReader(Stream input)
             : base(input)
         {
-            ContentManager = contentManager;
-            AssetName = assetName;
         }
-
-        public ContentManager ContentManager { get; private set; }
-        public string AssetName { get; private set; }
     }
 }

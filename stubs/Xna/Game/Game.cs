@@ -14,14 +14,14 @@ namespace Microsoft.Xna.Framework
         //! shortest gap between two printed screen blocks
         static readonly TimeSpan PrintInterval = TimeSpan.FromSeconds(0.5);
 
+        //! the elapsed time of a tick with IsFixedTimeStep
+        static readonly TimeSpan TargetElapsedTime = TimeSpan.FromTicks(166667);
+
         GameComponentCollection m_Components;
         GameServiceContainer m_Services;
         ContentManager m_Content;
         List<IGameComponent> m_Initialised;
-        bool m_InitDone;
-        bool m_ContentLoaded;
         bool m_Exiting;
-        bool m_Running;
         Stopwatch m_Clock;
         TimeSpan m_LastTick;
         GameTime m_GameTime;
@@ -34,26 +34,19 @@ namespace Microsoft.Xna.Framework
         {
             m_Components = new GameComponentCollection();
             m_Services = new GameServiceContainer();
-            m_Content = new ContentManager(m_Services);
+            m_Content = new ContentManager(m_Services, "");
             m_Initialised = new List<IGameComponent>();
             m_Clock = new Stopwatch();
             m_GameTime = new GameTime();
             IsFixedTimeStep = true;
-            TargetElapsedTime = TimeSpan.FromTicks(166667);
             m_LastPrint = TimeSpan.MinValue;
         }
 
         public GameComponentCollection Components { get { return m_Components; } }
         public GameServiceContainer Services { get { return m_Services; } }
         public bool IsFixedTimeStep { get; set; }
-        public TimeSpan TargetElapsedTime { get; set; }
-        public bool IsActive { get { return true; } }
 
-        public ContentManager Content
-        {
-            get { return m_Content; }
-            set { m_Content = value; }
-        }
+        public ContentManager Content { get { return m_Content; } }
 
         public GraphicsDevice GraphicsDevice
         {
@@ -63,7 +56,6 @@ namespace Microsoft.Xna.Framework
         //! Initialize, LoadContent, then one Tick after another until Exit.
         public void Run()
         {
-            m_Running = true;
             try
             {
                 EnsureInitialised();
@@ -86,7 +78,6 @@ namespace Microsoft.Xna.Framework
             }
             finally
             {
-                m_Running = false;
                 UnloadContent();
             }
         }
@@ -102,10 +93,6 @@ namespace Microsoft.Xna.Framework
             TimeSpan elapsed = IsFixedTimeStep ? TargetElapsedTime : real;
 
             m_GameTime.ElapsedGameTime = elapsed;
-            m_GameTime.TotalGameTime += elapsed;
-            m_GameTime.ElapsedRealTime = real;
-            m_GameTime.TotalRealTime = now;
-            m_GameTime.IsRunningSlowly = false;
 
             Update(m_GameTime);
             if (m_Exiting)
@@ -128,12 +115,7 @@ namespace Microsoft.Xna.Framework
             {
                 InitialiseComponent(component);
             }
-            m_InitDone = true;
-            if (!m_ContentLoaded)
-            {
-                m_ContentLoaded = true;
-                LoadContent();
-            }
+            LoadContent();
         }
 
         protected virtual void LoadContent()
@@ -144,13 +126,14 @@ namespace Microsoft.Xna.Framework
         {
         }
 
+        //! components added after start-up are initialised before their first update
         protected virtual void Update(GameTime gameTime)
         {
-            InitialiseNewComponents();
             foreach (IGameComponent component in new List<IGameComponent>(m_Components))
             {
-                IUpdateable updateable = component as IUpdateable;
-                if (updateable != null && updateable.Enabled)
+                InitialiseComponent(component);
+                GameComponent updateable = component as GameComponent;
+                if (updateable != null)
                 {
                     updateable.Update(gameTime);
                 }
@@ -162,11 +145,6 @@ namespace Microsoft.Xna.Framework
         }
 
         public void Dispose()
-        {
-            Dispose(true);
-        }
-
-        protected virtual void Dispose(bool disposing)
         {
         }
 
@@ -180,26 +158,6 @@ namespace Microsoft.Xna.Framework
             m_LastTick = m_Clock.Elapsed;
 
             Initialize();
-            // A game whose Initialize skips base.Initialize still gets its content loaded.
-            if (!m_ContentLoaded)
-            {
-                m_ContentLoaded = true;
-                LoadContent();
-            }
-            m_InitDone = true;
-        }
-
-        //! components added after start-up are initialised before their first update
-        void InitialiseNewComponents()
-        {
-            if (!m_InitDone)
-            {
-                return;
-            }
-            foreach (IGameComponent component in new List<IGameComponent>(m_Components))
-            {
-                InitialiseComponent(component);
-            }
         }
 
         void InitialiseComponent(IGameComponent component)
@@ -214,10 +172,6 @@ namespace Microsoft.Xna.Framework
         //! Prints the strings drawn this frame as one block, when they changed, at most twice a second.
         void PrintScreenText()
         {
-            if (!m_Running)
-            {
-                return;
-            }
             TimeSpan now = m_Clock.Elapsed;
             if (m_LastPrint != TimeSpan.MinValue && now - m_LastPrint < PrintInterval)
             {

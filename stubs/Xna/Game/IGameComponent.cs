@@ -1,15 +1,8 @@
-// Stand-in for XNA Framework 3.1: IGameComponent, IUpdateable.
+// Stand-in for XNA Framework 3.1: IGameComponent.
 namespace Microsoft.Xna.Framework
 {
     public interface IGameComponent
     {
         void Initialize();
-    }
-
-    public interface IUpdateable
-    {
-        bool Enabled { get; }
-        int UpdateOrder { get; }
-        void Update(GameTime gameTime);
     }
 }

@@ -6,22 +6,14 @@ namespace Microsoft.Xna.Framework.GamerServices
         internal Gamer(string gamertag)
         {
             Gamertag = gamertag;
-            DisplayName = gamertag;
         }
 
         public string Gamertag { get; internal set; }
-        public string DisplayName { get; internal set; }
-        public object Tag { get; set; }
 
         //! the gamers signed in now: one per connected pad, plus those a test signed in
         public static SignedInGamerCollection SignedInGamers
         {
             get { return SignedInGamer.Current(); }
-        }
-
-        public override string ToString()
-        {
-            return Gamertag;
         }
     }
 }

@@ -9,6 +9,5 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public GamerPresenceMode PresenceMode { get; set; }
-        public int PresenceValue { get; set; }
     }
 }

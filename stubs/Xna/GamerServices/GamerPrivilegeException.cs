@@ -5,18 +5,5 @@ namespace Microsoft.Xna.Framework.GamerServices
 {
     public class GamerPrivilegeException : Exception
     {
-        public GamerPrivilegeException()
-        {
-        }
-
-        public GamerPrivilegeException(string message)
-            : base(message)
-        {
-        }
-
-        public GamerPrivilegeException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
     }
 }

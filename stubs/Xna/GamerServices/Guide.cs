@@ -31,14 +31,9 @@ namespace Microsoft.Xna.Framework.GamerServices
             return new GuideAsyncResult(SimulateNoStorageDevice ? null : StorageDevice.Select(), state).Complete(callback);
         }
 
-        public static IAsyncResult BeginShowStorageDeviceSelector(PlayerIndex player, AsyncCallback callback, object state)
-        {
-            return BeginShowStorageDeviceSelector(callback, state);
-        }
-
         public static StorageDevice EndShowStorageDeviceSelector(IAsyncResult result)
         {
-            return (StorageDevice)Finished(result).Result;
+            return (StorageDevice)((GuideAsyncResult)result).Result;
         }
 
         //! completes at once with the default text (or a test's SimulateKeyboardText), as if the player accepted it
@@ -49,14 +44,9 @@ namespace Microsoft.Xna.Framework.GamerServices
             return new GuideAsyncResult(text, state).Complete(callback);
         }
 
-        public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state, bool usePasswordMode)
-        {
-            return BeginShowKeyboardInput(player, title, description, defaultText, callback, state);
-        }
-
         public static string EndShowKeyboardInput(IAsyncResult result)
         {
-            return (string)Finished(result).Result;
+            return (string)((GuideAsyncResult)result).Result;
         }
 
         public static void ShowComposeMessage(PlayerIndex player, string text, IEnumerable<Gamer> recipients)
@@ -65,16 +55,6 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public static void ShowMarketplace(PlayerIndex player)
         {
-        }
-
-        static GuideAsyncResult Finished(IAsyncResult result)
-        {
-            GuideAsyncResult finished = result as GuideAsyncResult;
-            if (finished == null)
-            {
-                throw new ArgumentException("The IAsyncResult did not come from this Guide.", "result");
-            }
-            return finished;
         }
     }
 }

@@ -25,7 +25,6 @@ namespace Microsoft.Xna.Framework.GamerServices
         public PlayerIndex PlayerIndex { get; private set; }
         public GamerPresence Presence { get; private set; }
         public bool IsSignedInToLive { get; private set; }
-        public bool IsGuest { get { return false; } }
 
         //! Stand-in only, for tests: signs in a gamer with this gamertag on this pad, whether or not the pad is connected.
         public static SignedInGamer SimulateSignIn(PlayerIndex playerIndex, string gamertag, bool isSignedInToLive)

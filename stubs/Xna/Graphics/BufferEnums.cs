@@ -7,30 +7,22 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum BufferUsage
     {
         None = 0,
-        Points = 64,
         WriteOnly = 8
     }
 
     public enum SetDataOptions
     {
-        None = 0,
-        NoOverwrite = 4096,
-        Discard = 8192
+        NoOverwrite = 4096
     }
 
     public enum IndexElementSize
     {
-        SixteenBits = 0,
-        ThirtyTwoBits = 1
+        SixteenBits = 0
     }
 
     public enum PrimitiveType
     {
-        PointList = 1,
         LineList = 2,
-        LineStrip = 3,
-        TriangleList = 4,
-        TriangleStrip = 5,
-        TriangleFan = 6
+        TriangleList = 4
     }
 }

@@ -1,6 +1,4 @@
-// Stand-in for XNA Framework 3.1: DynamicVertexBuffer (keeps the data it is given).
-using System;
-
+// Stand-in for XNA Framework 3.1: DynamicVertexBuffer (accepts the data; keeps none).
 namespace Microsoft.Xna.Framework.Graphics
 {
     public class DynamicVertexBuffer : VertexBuffer
@@ -10,19 +8,8 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
-        public DynamicVertexBuffer(GraphicsDevice graphicsDevice, Type vertexType, int elementCount, BufferUsage usage)
-            : base(graphicsDevice, vertexType, elementCount, usage)
-        {
-        }
-
-        public void SetData<T>(T[] data, int startIndex, int elementCount, SetDataOptions options) where T : struct
-        {
-            m_Store.Write(0, data, startIndex, elementCount, 0);
-        }
-
         public void SetData<T>(int offsetInBytes, T[] data, int startIndex, int elementCount, int vertexStride, SetDataOptions options) where T : struct
         {
-            m_Store.Write(offsetInBytes, data, startIndex, elementCount, vertexStride);
         }
     }
 }

@@ -1,50 +1,29 @@
 // Stand-in for XNA Framework 3.1: EffectParameterCollection (a stand-in effect has every parameter asked for).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public sealed class EffectParameterCollection : IEnumerable<EffectParameter>
+    public sealed class EffectParameterCollection
     {
-        List<EffectParameter> m_List = new List<EffectParameter>();
+        Dictionary<string, EffectParameter> m_Parameters = new Dictionary<string, EffectParameter>();
 
         internal EffectParameterCollection()
         {
         }
 
-        public int Count { get { return m_List.Count; } }
-
-        public EffectParameter this[int index]
-        {
-            get { return m_List[index]; }
-        }
-
-        //! the stand-in has no shader file, so a name not seen yet makes a new parameter
+        //! the stand-in has no shader file, so any name gives a parameter, the same one each time
         public EffectParameter this[string name]
         {
             get
             {
-                foreach (EffectParameter p in m_List)
+                EffectParameter parameter;
+                if (!m_Parameters.TryGetValue(name, out parameter))
                 {
-                    if (p.Name == name)
-                    {
-                        return p;
-                    }
+                    parameter = new EffectParameter();
+                    m_Parameters[name] = parameter;
                 }
-                EffectParameter added = new EffectParameter(name);
-                m_List.Add(added);
-                return added;
+                return parameter;
             }
-        }
-
-        public IEnumerator<EffectParameter> GetEnumerator()
-        {
-            return m_List.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return m_List.GetEnumerator();
         }
     }
 }

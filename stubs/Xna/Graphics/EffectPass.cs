@@ -3,12 +3,9 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public sealed class EffectPass
     {
-        internal EffectPass(string name)
+        internal EffectPass()
         {
-            Name = name;
         }
-
-        public string Name { get; private set; }
 
         public void Begin()
         {

@@ -3,13 +3,11 @@ namespace Microsoft.Xna.Framework.Graphics
 {
     public sealed class EffectTechnique
     {
-        internal EffectTechnique(string name)
+        internal EffectTechnique()
         {
-            Name = name;
             Passes = new EffectPassCollection();
         }
 
-        public string Name { get; private set; }
         public EffectPassCollection Passes { get; private set; }
     }
 }

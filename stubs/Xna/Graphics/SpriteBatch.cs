@@ -5,14 +5,13 @@ using System.Text;
 
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public class SpriteBatch : GraphicsResource
+    public class SpriteBatch
     {
         //! strings drawn since the frame began, in drawing order; the Game prints them while it runs
         static readonly List<string> s_FrameStrings = new List<string>();
         static readonly object s_Lock = new object();
 
         public SpriteBatch(GraphicsDevice graphicsDevice)
-            : base(graphicsDevice)
         {
         }
 
@@ -47,15 +46,7 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
-        public void Begin(SpriteBlendMode blendMode, SpriteSortMode sortMode, SaveStateMode stateMode, Matrix transformMatrix)
-        {
-        }
-
         public void End()
-        {
-        }
-
-        public void Draw(Texture2D texture, Rectangle destinationRectangle, Color color)
         {
         }
 
@@ -79,10 +70,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
-        public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
-        {
-        }
-
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
         {
             Keep(text);
@@ -93,22 +80,7 @@ namespace Microsoft.Xna.Framework.Graphics
             Keep(text);
         }
 
-        public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
-        {
-            Keep(text);
-        }
-
         public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color)
-        {
-            Keep(text.ToString());
-        }
-
-        public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
-        {
-            Keep(text.ToString());
-        }
-
-        public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color, float rotation, Vector2 origin, Vector2 scale, SpriteEffects effects, float layerDepth)
         {
             Keep(text.ToString());
         }

@@ -13,16 +13,12 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum SpriteSortMode
     {
         Deferred = 0,
-        Immediate = 1,
-        Texture = 2,
-        BackToFront = 3,
-        FrontToBack = 4
+        Immediate = 1
     }
 
     public enum SaveStateMode
     {
-        None = 0,
-        SaveState = 1
+        None = 0
     }
 
     [Flags]

@@ -12,17 +12,12 @@ namespace Microsoft.Xna.Framework.Graphics
         //! height of one line
         internal const int CellHeight = 20;
 
-        internal SpriteFont(string name)
+        internal SpriteFont()
         {
-            Name = name;
             LineSpacing = CellHeight;
-            Spacing = 0.0f;
         }
 
-        internal string Name { get; private set; }
-        public int LineSpacing { get; set; }
-        public float Spacing { get; set; }
-        public char? DefaultCharacter { get; set; }
+        public int LineSpacing { get; private set; }
 
         public Vector2 MeasureString(string text)
         {
@@ -47,8 +42,7 @@ namespace Microsoft.Xna.Framework.Graphics
             {
                 widest = Math.Max(widest, line.Length);
             }
-            float width = widest * CellWidth + Math.Max(0, widest - 1) * Spacing;
-            return new Vector2(width, lines.Length * LineSpacing);
+            return new Vector2(widest * CellWidth, lines.Length * LineSpacing);
         }
     }
 }

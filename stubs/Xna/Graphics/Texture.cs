@@ -1,13 +1,7 @@
 // Stand-in for XNA Framework 3.1: Texture.
 namespace Microsoft.Xna.Framework.Graphics
 {
-    public abstract class Texture : GraphicsResource
+    public abstract class Texture
     {
-        protected Texture(GraphicsDevice graphicsDevice)
-            : base(graphicsDevice)
-        {
-        }
-
-        public int LevelCount { get; protected set; }
     }
 }

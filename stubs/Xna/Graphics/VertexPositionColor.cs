@@ -6,17 +6,8 @@ namespace Microsoft.Xna.Framework.Graphics
         public Vector3 Position;
         public Color Color;
 
-        public static readonly VertexElement[] VertexElements = new VertexElement[]
-        {
-            new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
-            new VertexElement(0, 12, VertexElementFormat.Color, VertexElementMethod.Default, VertexElementUsage.Color, 0)
-        };
-
-        public VertexPositionColor(Vector3 position, Color color)
-        {
-            Position = position;
-            Color = color;
-        }
+        //! position, colour
+        public static readonly VertexElement[] VertexElements = new VertexElement[2];
 
         public static int SizeInBytes { get { return 16; } }
     }

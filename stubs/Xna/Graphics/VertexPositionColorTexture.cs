@@ -7,12 +7,8 @@ namespace Microsoft.Xna.Framework.Graphics
         public Color Color;
         public Vector2 TextureCoordinate;
 
-        public static readonly VertexElement[] VertexElements = new VertexElement[]
-        {
-            new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
-            new VertexElement(0, 12, VertexElementFormat.Color, VertexElementMethod.Default, VertexElementUsage.Color, 0),
-            new VertexElement(0, 16, VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0)
-        };
+        //! position, colour, texture coordinate
+        public static readonly VertexElement[] VertexElements = new VertexElement[3];
 
         public VertexPositionColorTexture(Vector3 position, Color color, Vector2 textureCoordinate)
         {

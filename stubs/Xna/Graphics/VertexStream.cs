@@ -1,4 +1,4 @@
-// Stand-in for XNA Framework 3.1: VertexStream (remembers the source set).
+// Stand-in for XNA Framework 3.1: VertexStream (accepts a source).
 namespace Microsoft.Xna.Framework.Graphics
 {
     public sealed class VertexStream
@@ -7,15 +7,8 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
-        public VertexBuffer VertexBuffer { get; private set; }
-        public int OffsetInBytes { get; private set; }
-        public int VertexStride { get; private set; }
-
         public void SetSource(VertexBuffer vb, int offsetInBytes, int vertexStride)
         {
-            VertexBuffer = vb;
-            OffsetInBytes = offsetInBytes;
-            VertexStride = vertexStride;
         }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for XNA Framework 3.1: GamePad (pad One from the terminal's keyboard; states set by tests).
-using System;
-
 namespace Microsoft.Xna.Framework.Input
 {
     public static class GamePad
@@ -33,16 +31,6 @@ namespace Microsoft.Xna.Framework.Input
                 return TerminalPad.GetState();
             }
             return new GamePadState();
-        }
-
-        public static GamePadState GetState(PlayerIndex playerIndex, GamePadDeadZone deadZoneMode)
-        {
-            return GetState(playerIndex);
-        }
-
-        public static bool SetVibration(PlayerIndex playerIndex, float leftMotor, float rightMotor)
-        {
-            return GetState(playerIndex).IsConnected;
         }
     }
 }

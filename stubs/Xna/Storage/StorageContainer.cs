@@ -5,21 +5,15 @@ namespace Microsoft.Xna.Framework.Storage
 {
     public class StorageContainer : IDisposable
     {
-        internal StorageContainer(StorageDevice device, string titleName, string path)
+        internal StorageContainer(string path)
         {
-            StorageDevice = device;
-            TitleName = titleName;
             Path = path;
         }
 
-        public StorageDevice StorageDevice { get; private set; }
-        public string TitleName { get; private set; }
         public string Path { get; private set; }
-        public bool IsDisposed { get; private set; }
 
         public void Dispose()
         {
-            IsDisposed = true;
         }
     }
 }

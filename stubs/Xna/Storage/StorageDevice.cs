@@ -38,7 +38,7 @@ namespace Microsoft.Xna.Framework.Storage
         {
             string path = Path.Combine(RootPath, titleName);
             Directory.CreateDirectory(path);
-            return new StorageContainer(this, titleName, path);
+            return new StorageContainer(path);
         }
     }
 }
