@@ -9,9 +9,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         LocalVersus = 23,
         None = 28,
         Racing = 37,
+        ScenarioMode = 38,
         Shopping = 42,
         Stage = 44,
+        StoryMode = 46,
         SurvivalMode = 48,
+        WastingTime = 56,
         WatchingCredits = 57
     }
 }
