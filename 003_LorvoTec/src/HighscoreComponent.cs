@@ -107,6 +107,22 @@ namespace LorvoTec
             }
         }
 
+        //! a score of this machine's gamer goes into its leaderboard, in rank order (highest first)
+        public void AddHighscore(int Category, string Gamer, long Score, string Message)
+        {
+            Highscore H = new Highscore();
+            H.Gamer = Gamer;
+            H.Score = Score;
+            H.Message = Message;
+            lock (m_Lock)
+            {
+                List<Highscore> List = m_Scores[Category];
+                int Rank = List.FindIndex(h => h.Score < Score);
+                List.Insert(Rank < 0 ? List.Count : Rank, H);
+                m_Dirty = true;
+            }
+        }
+
         //! friends' scores: every score held is from this machine's gamers
         public int GetHighscoresFriends(Highscore[] Buffer, int Category)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using LorvoTec;
 using Microsoft.Xna.Framework.GamerServices;
@@ -183,13 +184,16 @@ namespace GreenLight.Tests
         }
 
         [Fact]
-        public void HighscoreComponentSavesMessagesAndIsFinalisedAfterShutdown()
+        public void HighscoreComponentSavesMessagesAndRankedScoresAndIsFinalisedAfterShutdown()
         {
             HighscoreComponent component = new HighscoreComponent(null, null, GameProgress.GetTitle());
             ThreadManager.GetInstance().AddThread(new Thread(component.ThreadRun));
             component.SetNewGlobalMessage("motd", "old");
             component.SetNewGlobalMessage("motd", "hello");
             component.SetNewGlobalMessage("ban", "Player1");
+            component.AddHighscore(3, "Low", 5, "1");
+            component.AddHighscore(3, "High", 9, "3");
+            component.AddHighscore(3, "Mid", 7, "2");
             Assert.False(HighscoreComponent.Finalised);
 
             ThreadManager.GetInstance().Shutdown();
@@ -199,6 +203,9 @@ namespace GreenLight.Tests
             reloaded.DoLoadFromDisk();
             Assert.Single(reloaded.GetGlobalMessages());
             Assert.Equal("hello", reloaded.GetGlobalMessages()[0].Message);
+            Highscore[] Ranks = new Highscore[4];
+            Assert.Equal(3, reloaded.GetHighscores(Ranks, 3));
+            Assert.Equal(new[] { "High", "Mid", "Low" }, Ranks.Take(3).Select(h => h.Gamer));
         }
     }
 }

@@ -229,6 +229,19 @@ namespace GreenLight.Tests
                 // The log book holds the round: player, wave reached, score, map 1.
                 LogBookEntry Last = Driver.LastLog();
                 Assert.Equal(new object[] { Entry.Name, Entry.Data, Entry.Score, 1 }, new object[] { Last.User, Last.Wave, Last.Score, Last.Map });
+
+                // Y shows map 1's global list: the pad's gamertag, score and wave; it is held after a restart.
+                Driver.Press(Buttons.Y);
+                Highscore Mine = GameStateHiScores.m_HighScoreBuffer[0];
+                Assert.Equal(new object[] { "Player1", (long)Entry.Score, Entry.Data.ToString() }, new object[] { Mine.Gamer, Mine.Score, Mine.Message });
+                ThreadManager.GetInstance().Shutdown();
+                Driver.Game = new GLPMain();
+                Driver.Tick(1);
+                Driver.TickUntil(() =>
+                {
+                    Driver.WaitThreads();
+                    return HighscoreComponent.Global.GetHighscores(new Highscore[2], 1) == 1;
+                }, 5);
             }
         }
     }

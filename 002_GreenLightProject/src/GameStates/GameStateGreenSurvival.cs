@@ -584,9 +584,9 @@ namespace GreenLightProject.GameStates
         }
 
         /// <summary>
-        /// Ends the game: the score goes into the map's hi-score table and the log book, and the
-        /// game-over screen, which leads to name entry, is made ready for when the music has run
-        /// down.
+        /// Ends the game: the score goes into the map's hi-score table, its leaderboard and the log
+        /// book, and the game-over screen, which leads to name entry, is made ready for when the
+        /// music has run down.
         /// </summary>
         private void EnterGameOver()
         {
@@ -619,6 +619,10 @@ namespace GreenLightProject.GameStates
             HiScores.m_StatTotalCars = Card.SocredCars;
             HiScores.m_StatAmb = m_AmbCount;
             HiScores.m_StatWave = m_Wave;
+
+            // The global lists of the hi-score screen read leaderboard table index + 1.
+            HighscoreComponent.Global.AddHighscore(HiScores.m_TableIndex + 1, GamerHelper.GetSignedInGamerTag(
+                (PlayerIndex)InputManager.GetInstance().MasterIndex(), "Nobody"), Card.Score, m_Wave.ToString());
 
             m_GameOverState = new GameStateGameOver();
             m_GameOverState.SetScore(Card);
