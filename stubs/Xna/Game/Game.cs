@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Text;
 using System.Threading;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Microsoft.Xna.Framework
@@ -172,6 +173,12 @@ namespace Microsoft.Xna.Framework
         //! Prints the strings drawn this frame as one block, when they changed, at most twice a second.
         void PrintScreenText()
         {
+            // The Guide's keyboard covers the screen while it is open; the screen is printed again after it.
+            if (Guide.IsVisible)
+            {
+                m_LastBlock = null;
+                return;
+            }
             TimeSpan now = m_Clock.Elapsed;
             if (m_LastPrint != TimeSpan.MinValue && now - m_LastPrint < PrintInterval)
             {

@@ -1,6 +1,7 @@
-// Stand-in for XNA Framework 3.1: Guide (never visible; its dialogs complete at once).
+// Stand-in for XNA Framework 3.1: Guide (visible only while its keyboard is open at a terminal; its other dialogs complete at once).
 using System;
 using System.Collections.Generic;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 
 namespace Microsoft.Xna.Framework.GamerServices
@@ -12,7 +13,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             SimulateTrialMode = true;
         }
 
-        public static bool IsVisible { get { return false; } }
+        public static bool IsVisible { get { return TerminalPad.IsKeyboardOpen; } }
 
         //! Stand-in only: true (the default) plays the unpaid trial; only a test sets it false for the full version.
         public static bool SimulateTrialMode { get; set; }
@@ -36,9 +37,23 @@ namespace Microsoft.Xna.Framework.GamerServices
             return (StorageDevice)((GuideAsyncResult)result).Result;
         }
 
-        //! completes at once with the default text (or a test's SimulateKeyboardText), as if the player accepted it
+        //! At a terminal, opens there and completes on Enter with the line typed (an empty line gives the default
+        //! text, Escape cancels: null). Else, or with a test's SimulateKeyboardText, completes at once with that text.
         public static IAsyncResult BeginShowKeyboardInput(PlayerIndex player, string title, string description, string defaultText, AsyncCallback callback, object state)
         {
+            if (SimulateKeyboardText == null && TerminalPad.IsAvailable)
+            {
+                GuideAsyncResult pending = new GuideAsyncResult(state);
+                Console.Out.Write("-------- keyboard --------" + Environment.NewLine + title + Environment.NewLine + description + Environment.NewLine
+                    + "default: " + defaultText + Environment.NewLine + "> ");
+                Console.Out.Flush();
+                TerminalPad.OpenKeyboard(line =>
+                {
+                    pending.Result = (line != null && line.Length == 0) ? defaultText : line;
+                    pending.Complete(callback);
+                });
+                return pending;
+            }
             string text = SimulateKeyboardText ?? defaultText;
             SimulateKeyboardText = null;
             return new GuideAsyncResult(text, state).Complete(callback);

@@ -1,13 +1,16 @@
-// Stand-in for XNA Framework 3.1: the finished IAsyncResult the Guide hands back (not an XNA type).
+// Stand-in for XNA Framework 3.1: the IAsyncResult the Guide hands back (not an XNA type).
 using System;
 using System.Threading;
+using Microsoft.Xna.Framework.Input;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
-    //! every Guide operation here completes at once, within its Begin call
+    //! a Guide operation completes at once, within its Begin call, but for a keyboard at the terminal
     internal sealed class GuideAsyncResult : IAsyncResult
     {
         ManualResetEvent m_Handle;
+        volatile bool m_IsCompleted;
+        bool m_Pending;
 
         public GuideAsyncResult(object result, object asyncState)
         {
@@ -15,10 +18,29 @@ namespace Microsoft.Xna.Framework.GamerServices
             AsyncState = asyncState;
         }
 
-        public object Result { get; private set; }
+        //! one that completes later, when its Result is set and Complete is called
+        public GuideAsyncResult(object asyncState)
+        {
+            AsyncState = asyncState;
+            m_Pending = true;
+        }
+
+        public object Result { get; set; }
         public object AsyncState { get; private set; }
-        public bool CompletedSynchronously { get { return true; } }
-        public bool IsCompleted { get { return true; } }
+        public bool CompletedSynchronously { get { return !m_Pending; } }
+
+        //! the game polls it each frame, so a pending keyboard reads the keys typed meanwhile
+        public bool IsCompleted
+        {
+            get
+            {
+                if (!m_IsCompleted)
+                {
+                    TerminalPad.Poll();
+                }
+                return m_IsCompleted;
+            }
+        }
 
         public WaitHandle AsyncWaitHandle
         {
@@ -26,7 +48,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             {
                 if (m_Handle == null)
                 {
-                    m_Handle = new ManualResetEvent(true);
+                    m_Handle = new ManualResetEvent(m_IsCompleted);
                 }
                 return m_Handle;
             }
@@ -35,6 +57,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         //! runs the caller's callback, like a finished guide would
         public IAsyncResult Complete(AsyncCallback callback)
         {
+            m_IsCompleted = true;
+            if (m_Handle != null)
+            {
+                m_Handle.Set();
+            }
             if (callback != null)
             {
                 callback(this);

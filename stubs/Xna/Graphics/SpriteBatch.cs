@@ -1,4 +1,4 @@
-// Stand-in for XNA Framework 3.1: SpriteBatch (draws nothing; keeps the strings of the current frame).
+// Stand-in for XNA Framework 3.1: SpriteBatch (draws nothing; keeps the strings of the current frame as they show).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -72,28 +72,33 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
         {
-            Keep(text);
+            Keep(text, color);
         }
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
         {
-            Keep(text);
+            Keep(text, color);
         }
 
         public void DrawString(SpriteFont spriteFont, StringBuilder text, Vector2 position, Color color)
         {
-            Keep(text.ToString());
+            Keep(text.ToString(), color);
         }
 
-        static void Keep(string text)
+        //! one drawn fully transparent is not seen; one under three quarters of full alpha is dimmed, in brackets
+        static void Keep(string text, Color color)
         {
             if (text == null)
             {
                 throw new ArgumentNullException("text");
             }
+            if (color.A == 0)
+            {
+                return;
+            }
             lock (s_Lock)
             {
-                s_FrameStrings.Add(text);
+                s_FrameStrings.Add(color.A * 4 < 255 * 3 && text.Length > 0 ? "[" + text + "]" : text);
             }
         }
     }

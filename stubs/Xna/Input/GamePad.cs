@@ -1,4 +1,4 @@
-// Stand-in for XNA Framework 3.1: GamePad (pad One from the terminal's keyboard; states set by tests).
+// Stand-in for XNA Framework 3.1: GamePad (pads One and Two from the terminal's keyboard; states set by tests).
 namespace Microsoft.Xna.Framework.Input
 {
     public static class GamePad
@@ -7,15 +7,17 @@ namespace Microsoft.Xna.Framework.Input
         static readonly object s_Lock = new object();
 
         //! Stand-in only: the state GetState gives for this pad from now on (a default state disconnects it).
+        //! A test then drives the game, and the terminal's keyboard plays no pad and types into no Guide keyboard.
         public static void SetState(PlayerIndex playerIndex, GamePadState state)
         {
+            TerminalPad.Disconnect();
             lock (s_Lock)
             {
                 s_SetStates[(int)playerIndex] = state;
             }
         }
 
-        //! A state set by a test wins; else pad One reads the terminal's keys; else the pad is not connected.
+        //! A state set by a test wins; else pads One and Two read the terminal's keys; else the pad is not connected.
         public static GamePadState GetState(PlayerIndex playerIndex)
         {
             lock (s_Lock)
@@ -26,9 +28,9 @@ namespace Microsoft.Xna.Framework.Input
                     return set.Value;
                 }
             }
-            if (playerIndex == PlayerIndex.One && TerminalPad.IsAvailable)
+            if (playerIndex <= PlayerIndex.Two && TerminalPad.IsAvailable)
             {
-                return TerminalPad.GetState();
+                return TerminalPad.GetState(playerIndex);
             }
             return new GamePadState();
         }
