@@ -137,8 +137,9 @@ namespace LorvoTec
                     m_LastVert = 0;
 
                 // NoOverwrite promises the region still in use by the GPU is not touched. That
-                // holds only because each batch goes after the previous one until the ring wraps.
-                m_VertexBuffer.SetData(m_LastVert * VBVertSize, m_LineVertices, 0, m_VertCount, VBVertSize, SetDataOptions.NoOverwrite);
+                // holds only because each batch goes after the previous one until the ring wraps;
+                // a batch at 0 discards the buffer instead.
+                m_VertexBuffer.SetData(m_LastVert * VBVertSize, m_LineVertices, 0, m_VertCount, VBVertSize, m_LastVert == 0 ? SetDataOptions.Discard : SetDataOptions.NoOverwrite);
 
                 device.Vertices[0].SetSource(m_VertexBuffer, 0, VertexPositionColor.SizeInBytes);
                 device.VertexDeclaration = m_VertexDecl;
@@ -172,7 +173,7 @@ namespace LorvoTec
                 if (m_LastVert2D + m_VertCount2D > MaxVerts)
                     m_LastVert2D = 0;
 
-                m_VertexBuffer2D.SetData(m_LastVert2D * VBVertSize, m_LineVertices2D, 0, m_VertCount2D, VBVertSize, SetDataOptions.NoOverwrite);
+                m_VertexBuffer2D.SetData(m_LastVert2D * VBVertSize, m_LineVertices2D, 0, m_VertCount2D, VBVertSize, m_LastVert2D == 0 ? SetDataOptions.Discard : SetDataOptions.NoOverwrite);
 
                 device.Vertices[0].SetSource(m_VertexBuffer2D, 0, VertexPositionColor.SizeInBytes);
 

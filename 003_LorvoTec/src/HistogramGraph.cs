@@ -71,11 +71,11 @@ namespace LorvoTec
             while (Pos != m_CurrentWritePos)
             {
                 float CurrentY = m_Values[Pos] * SY;
+                X += DX;
                 Vector2 CurrentPos = new Vector2(X, Origin.Y - CurrentY);
                 LorvoTec.Debug.GetInstance().AddLine2D(PrevPos, CurrentPos, Color.AliceBlue);
                 PrevPos = CurrentPos;
                 Pos = IncPos(Pos);
-                X += DX;
             }
 
             // add A border

@@ -24,7 +24,7 @@ namespace LorvoTec
 
         public HistogramGraphDraw()
         {
-            m_LineVertices = new VertexPositionColor[MaxLines];
+            m_LineVertices = new VertexPositionColor[MaxVerts];
             m_LastVert = 0;
             m_VertCount = 0;
         }
@@ -63,8 +63,9 @@ namespace LorvoTec
 
             int VBVertSize = VertexPositionColor.SizeInBytes;
 
-            // NoOverwrite relies on each batch going after the region still being drawn.
-            m_VertexBuffer.SetData(m_LastVert * VBVertSize, m_LineVertices, 0, m_VertCount, VBVertSize, SetDataOptions.NoOverwrite);
+            // NoOverwrite relies on each batch going after the region still being drawn; a batch at
+            // the start of the buffer discards it instead.
+            m_VertexBuffer.SetData(m_LastVert * VBVertSize, m_LineVertices, 0, m_VertCount, VBVertSize, m_LastVert == 0 ? SetDataOptions.Discard : SetDataOptions.NoOverwrite);
 
             device.Vertices[0].SetSource(m_VertexBuffer, 0, VertexPositionColor.SizeInBytes);
 

@@ -173,7 +173,6 @@ namespace LorvoTec
             {
                 // A null result or a disconnected device counts as no storage.
                 m_StorageDevice = Guide.EndShowStorageDeviceSelector(result);
-                m_DeviceRequested = false;
                 result = null;
 
                 try
@@ -202,6 +201,9 @@ namespace LorvoTec
                     m_DeviceRequested = false;
                     m_StorageDevice = null;
                 }
+                // Cleared only once the state has left Wait, so Update does not open a second
+                // selector.
+                m_DeviceRequested = false;
             }
         }
 
@@ -297,8 +299,9 @@ namespace LorvoTec
                 catch (Exception Ex)
                 {
                     Debug.GetInstance().AddText("Storage exception (load storage): " + Ex.Message);
-                    // A failed load drops the device and returns to Wait, which starts a new
-                    // device request.
+                    // A failed load drops the device and container and returns to Wait, which
+                    // starts a new device request.
+                    CloseContainer();
                     m_State = StorageState.Wait;
                     m_DeviceRequested = false;
                     m_StorageDevice = null;
@@ -327,6 +330,7 @@ namespace LorvoTec
                     Debug.GetInstance().AddText("Storage exception (save storage): " + Ex.Message);
                     // A failed save resets to Wait and the data is not written. Callers need to
                     // check State before they rely on the save.
+                    CloseContainer();
                     m_State = StorageState.Wait;
                     m_DeviceRequested = false;
                     m_StorageDevice = null;

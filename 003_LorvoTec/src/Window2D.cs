@@ -42,16 +42,16 @@ namespace LorvoTec
         public void AddSprite(Texture2D Sprite, Vector2 Pos, Vector2 Size, Rectangle? SrcRect, Color Col)
         {
             // The draw position is relative to the window's top-left corner.
-            Vector2 GlobalPos = Pos - m_Position;
+            Vector2 GlobalPos = Pos + m_Position;
 
             //skip sprites that reach outside the window
-            Vector2 BR = Pos + Size;
+            Vector2 BR = GlobalPos + Size;
             // A sprite is dropped completely if any part lies outside the window, and there is no
             // clipping. Touching an edge is allowed.
             if (BR.X > m_WindowBR.X) return;
             if (BR.Y > m_WindowBR.Y) return;
-            if (Pos.X < m_Position.X) return;
-            if (Pos.Y < m_Position.Y) return;
+            if (GlobalPos.X < m_Position.X) return;
+            if (GlobalPos.Y < m_Position.Y) return;
 
             //now actually add it
             Rectangle DestRect = new Rectangle((int)GlobalPos.X, (int)GlobalPos.Y, (int)Size.X, (int)Size.Y);

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GreenLight.Tests
 {
-    // Curves the cars drive along, the camera that places markers, the zoom noise and the effect cues.
+    // Curves the cars drive along, the camera that places markers, the graph line batch, the zoom noise and the effect cues.
     public class EngineManagersTests
     {
         static Curve2 MakeCurve(Vector2 a, Vector2 b, Vector2 c, Vector2 d)
@@ -83,6 +83,16 @@ namespace GreenLight.Tests
             cam.Viewport = port;
             cam.Calculate();
             Assert.Equal(960f, cam.WorldToClip(new Vector3(0, 0, 0)).X, 2);
+        }
+
+        [Fact]
+        public void HistogramGraphDrawTakesAFullFrameOfLines()
+        {
+            HistogramGraphDraw lines = new HistogramGraphDraw();
+            for (int i = 0; i < 4096; i++)
+            {
+                lines.AddLine(new Vector3(i, 0, 0), new Vector3(i, 1, 0), Color.White);
+            }
         }
 
         [Fact]

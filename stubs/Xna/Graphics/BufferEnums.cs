@@ -12,7 +12,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public enum SetDataOptions
     {
-        NoOverwrite = 4096
+        NoOverwrite = 4096,
+        Discard = 8192
     }
 
     public enum IndexElementSize
