@@ -162,6 +162,19 @@ namespace GreenLight.Tests
             Assert.Equal(0u, Score);
         }
 
+        // A zero score, a remainder under the letters picked for it, and a quotient past 154.
+        [Theory]
+        [InlineData("Alice", 0u)]
+        [InlineData("Tom", 200u)]
+        [InlineData("Player", 27500u)]
+        public void AScoreCodeUnpacksToItsScore(string Name, uint Score)
+        {
+            uint Unpacked;
+
+            Assert.True(new ScorePacker().Unpack(Name, new ScorePacker().Pack(Name, Score), out Unpacked));
+            Assert.Equal(Score, Unpacked);
+        }
+
         [Fact]
         public void ScriptStepsRunInOrderAndABlockingStepHoldsTheNext()
         {

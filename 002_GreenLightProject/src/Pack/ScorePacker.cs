@@ -92,7 +92,11 @@ namespace GreenLightProject.Pack
                     working = remainder;
                 }
             }
-            m_Comms.Add(bestPower);
+            // A score of zero leaves no letter power below it, so no power is added.
+            if (working < ScoreLong)
+            {
+                m_Comms.Add(bestPower);
+            }
             return working;
         }
 
@@ -122,6 +126,13 @@ namespace GreenLightProject.Pack
                 return ScoreLong;
             }
 
+            // Quotients above 154 do not fit DblMult, so 154 is taken and the rest is left to the
+            // next command.
+            if (ret > 2 * MaxParam)
+            {
+                ret = 2 * MaxParam;
+            }
+
             PackComm pk = new PackComm();
             pk.Target = chanceIndex;
             pk.Op = PackOps.Mult;
@@ -130,7 +141,7 @@ namespace GreenLightProject.Pack
             if (pk.Param1 > MaxParam)
             {
                 // DblMult stores the quotient as 77 plus an extra part, e.g. 100 becomes 77 + 23.
-                // The extra part must itself fit in 77, so quotients above 154 will not pack.
+                // The extra part must itself fit in 77, so quotients are held to 154 above.
                 pk.Param2 = pk.Param1 - MaxParam;
                 pk.Param1 = MaxParam;
                 pk.Op = PackOps.DblMult;
@@ -189,8 +200,8 @@ namespace GreenLightProject.Pack
             {
                 LocalScore = Remainder;
             }
-            // Stops once the remainder is small enough to add directly, or when no letter can
-            // divide it any further.
+            // Stops once the remainder is small enough to add directly; when no picked letter can
+            // divide it, 77 of it is added directly instead.
             while (true)
             {
                 if (DoAdd((uint)LocalScore))
@@ -200,7 +211,8 @@ namespace GreenLightProject.Pack
                 ulong nextScore = DoMult((ulong)LocalScore, PlayerName);
                 if (nextScore == LocalScore)
                 {
-                    break;
+                    DoAdd(MaxParam);
+                    nextScore = LocalScore - MaxParam;
                 }
                 LocalScore = nextScore;
             }
