@@ -211,7 +211,7 @@ namespace NodeGraphNS
         {
             foreach (NodeLink link in m_Links)
             {
-                // A missing target only logs; link.Target keeps whatever value it had.
+                // A missing target is logged, and the link is dropped below.
                 Node found = graph.FindByID(link.TargetID);
                 if (found != null)
                 {
@@ -222,6 +222,7 @@ namespace NodeGraphNS
                     Debug.GetInstance().AddText("ER: Fixup Failed! Target: " + link.TargetID.ToString());
                 }
             }
+            m_Links.RemoveAll(link => link.Target == null);
         }
 
 

@@ -40,7 +40,10 @@ namespace NodeGraphNS
         public void Load(PropertyNode Parent)
         {
             PropertyNode PropNode = Parent.FindChildByName("Type");
-            // The stored Type is not applied here, so loaded links keep the default Normal.
+            if (PropNode != null)
+            {
+                Type = (LinkType)Enum.Parse(typeof(LinkType), PropNode.GetString());
+            }
             PropNode = Parent.FindChildByName("HelpStart");
             if (PropNode != null)
             {

@@ -17,7 +17,7 @@ namespace GreenLight.Tests
             "<Map><NodeList>" +
             "<Node><ID>0</ID><Position>0 0</Position><Rotation>0.5</Rotation>" +
             "<Links><Link><TargetID>1</TargetID><HelpStart>1 0</HelpStart><HelpEnd>-1 0</HelpEnd><Type>Normal</Type></Link>" +
-            "<Link><TargetID>2</TargetID><HelpStart>0 -1</HelpStart><HelpEnd>0 1</HelpEnd></Link></Links></Node>" +
+            "<Link><TargetID>2</TargetID><HelpStart>0 -1</HelpStart><HelpEnd>0 1</HelpEnd><Type>Curved</Type></Link></Links></Node>" +
             "<Node><ID>1</ID><Position>2 0</Position><IsSpawn>true</IsSpawn>" +
             "<Links><Link><TargetID>0</TargetID><HelpStart>-1 0</HelpStart><HelpEnd>1 0</HelpEnd></Link></Links></Node>" +
             "<Node><ID>2</ID><Position>0 -2.5</Position><IsDestination>true</IsDestination><DestinationGroup>1</DestinationGroup>" +
@@ -58,6 +58,8 @@ namespace GreenLight.Tests
             Assert.Same(centre, east.Links()[0].Target);
             Assert.Equal(new Vector2(0, -1), centre.Links()[1].HelpStart);
             Assert.Equal(new Vector2(0, 1), centre.Links()[1].HelpEnd);
+            Assert.Equal(LinkType.Normal, centre.Links()[0].Type);
+            Assert.Equal(LinkType.Curved, centre.Links()[1].Type);
         }
 
         [Fact]
@@ -86,6 +88,7 @@ namespace GreenLight.Tests
                     Assert.Same(copy.FindByID(node.Links()[i].Target.ID), other.Links()[i].Target);
                     Assert.Equal(node.Links()[i].HelpStart, other.Links()[i].HelpStart);
                     Assert.Equal(node.Links()[i].HelpEnd, other.Links()[i].HelpEnd);
+                    Assert.Equal(node.Links()[i].Type, other.Links()[i].Type);
                 }
             }
         }
@@ -98,7 +101,7 @@ namespace GreenLight.Tests
         }
 
         [Fact]
-        public void LinkToMissingIdIsLoggedAndLeftUnset()
+        public void LinkToMissingIdIsLoggedAndDroppedSoTheGraphSaves()
         {
             string name = m_Docs.Write(
                 "<Map><NodeList><Node><ID>3</ID><Links><Link><TargetID>99</TargetID></Link></Links></Node></NodeList></Map>");
@@ -107,7 +110,8 @@ namespace GreenLight.Tests
             try
             {
                 NodeGraph graph = LoadGraph(name);
-                Assert.Null(graph.FindByID(3).Links()[0].Target);
+                Assert.Empty(graph.FindByID(3).Links());
+                graph.Save(new PropertyNode());
             }
             finally
             {
