@@ -377,10 +377,8 @@ namespace GreenLightProject
                 return;
             }
             
-            // Milliseconds is only the millisecond part of the TimeSpan, so a gap of a whole
-            // second or more reads low. The clamp below caps the step at 0.05 s anyway. Example: a
-            // 120 ms frame becomes 0.05.
-            m_DeltaTime = (float)gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
+            // The clamp below caps the step at 0.05 s. Example: a 120 ms frame becomes 0.05.
+            m_DeltaTime = (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             //Force to 20 updates per second at lowest, should not go beyond this but, just make sure
             if (m_DeltaTime > 0.05f)

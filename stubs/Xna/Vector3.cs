@@ -38,6 +38,15 @@ namespace Microsoft.Xna.Framework
                 v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33 + m.M43);
         }
 
+        //! Row vector times matrix without the translation row: (x, y, z, 0) * m.
+        public static Vector3 TransformNormal(Vector3 v, Matrix m)
+        {
+            return new Vector3(
+                v.X * m.M11 + v.Y * m.M21 + v.Z * m.M31,
+                v.X * m.M12 + v.Y * m.M22 + v.Z * m.M32,
+                v.X * m.M13 + v.Y * m.M23 + v.Z * m.M33);
+        }
+
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.X + b.X, a.Y + b.Y, a.Z + b.Z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.X - b.X, a.Y - b.Y, a.Z - b.Z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.X, -a.Y, -a.Z); }

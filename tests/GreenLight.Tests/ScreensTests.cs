@@ -114,6 +114,7 @@ namespace GreenLight.Tests
             {
                 GameProfile.ResetDefaults();
                 Vector4 Colour = GameProfile.GroupColor(0);
+                GameProfile.UpgradeCompetenceLevel(2);
                 Open(Driver, Customise);
                 Assert.Equal(GamerPresenceMode.Shopping, GameDriver.Presence());
 
@@ -138,6 +139,7 @@ namespace GreenLight.Tests
                 Assert.NotEqual(Colour, GameProfile.GroupColor(0));
                 Assert.Equal(0.8f, GameProfile.MusicVol(), 3);
                 Assert.True(GameProfile.AdvCarReport());
+                Assert.Equal(2, GameProfile.CompetenceLevel());
 
                 // X with Back held puts the defaults back; the menu still has customise selected.
                 Open(Driver, Customise, Customise);

@@ -116,7 +116,8 @@ namespace GreenLight.Tests
                 SurvivalProbe Probe = new SurvivalProbe();
                 Driver.Start(Probe, GameStateAction.ClearAndPush);
 
-                // A road between two junctions: wave 1 closes it and wave 2 opens it again.
+                // A road between two junctions: wave 1 closes it and wave 2 opens it again; a later
+                // zoom alone closes nothing.
                 GameNode From = Probe.World.GameGraph.Nodes().Cast<GameNode>().Last(n => !n.IsTerminal()
                     && n.m_Links.Any(l => !l.DestNode.IsTerminal()));
                 GameNodeLink Road = From.m_Links.Last(l => !l.DestNode.IsTerminal());
@@ -130,6 +131,9 @@ namespace GreenLight.Tests
                 Assert.False(Road.Active);
                 Probe.EndCoolDown();
                 Driver.Tick(1);
+                Assert.True(Road.Active);
+                Probe.World.SetZoom(0.1f, Vector2.Zero, new Vector2(0, 1));
+                Driver.Tick(10);
                 Assert.True(Road.Active);
             }
         }
@@ -201,7 +205,8 @@ namespace GreenLight.Tests
                 Driver.Press(Buttons.Start);
 
                 // The queues overflow (the game's own spawning, far faster than any wave): game over,
-                // A (after its fade) opens name entry, Y the keyboard, Start saves the table.
+                // A (after its fade) opens name entry, Y the keyboard (an empty name shows with no
+                // cursor; the name is typed back), Start saves the table.
                 for (int i = 0; i < 80; i++)
                 {
                     World.SpawnToQueue();
@@ -213,6 +218,11 @@ namespace GreenLight.Tests
                     Driver.Tick(30);
                     return GameDriver.Presence() == GamerPresenceMode.GameOver;
                 }, 20);
+                string Name = PlayerProfileManager.GetInstance().Profile(0).Name;
+                Guide.SimulateKeyboardText = "";
+                Driver.Press(Buttons.Y);
+                Driver.Tick(2);
+                Guide.SimulateKeyboardText = Name;
                 Driver.Press(Buttons.Y);
                 Driver.Press(Buttons.Start);
                 Driver.WaitThreads();

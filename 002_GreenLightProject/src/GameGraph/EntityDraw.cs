@@ -277,8 +277,7 @@ namespace GreenLightProject.GameGraph
             {
                 if (b.Type == Type)
                 {
-                    // The Tint argument is not passed on. Vector4.One is used instead.
-                    DrawImmediate(graphics, ViewProjection, b, Vector4.One);
+                    DrawImmediate(graphics, ViewProjection, b, Tint);
                 }
             }
         }
@@ -324,6 +323,14 @@ namespace GreenLightProject.GameGraph
             m_CommitDone = true;
             int vertSize = VertexPositionColorTexture.SizeInBytes;
 
+            // When this frame's buckets do not all fit after the last frame's, the run starts
+            // again at vertex 0 and its first copy discards the buffer the device may still be
+            // drawing from.
+            int FrameVertices = 0;
+            foreach (EntityDrawBucket b in m_Buckets) { FrameVertices += b.VertexCount; }
+            SetDataOptions Options = SetDataOptions.NoOverwrite;
+            if (m_LastVertexInBufer + FrameVertices > m_VertexCountMax) { m_LastVertexInBufer = 0; Options = SetDataOptions.Discard; }
+
             //Push vertices into buffer
 
             foreach (EntityDrawBucket b in m_Buckets)
@@ -331,9 +338,8 @@ namespace GreenLightProject.GameGraph
                 if (b.VertexCount > 0)
                 {
 
-                    // When the bucket's run would pass the end of the vertex buffer, writing wraps
-                    // back to vertex 0 rather than splitting the run. NoOverwrite is still passed
-                    // after the wrap.
+                    // A frame larger than the whole buffer still wraps back to vertex 0 when the
+                    // bucket's run would pass its end, rather than splitting the run.
                     if (m_LastVertexInBufer + b.VertexCount > m_VertexCountMax) { m_LastVertexInBufer = 0; }
                     m_VertexBuffer.SetData(
                         m_LastVertexInBufer * vertSize,
@@ -341,7 +347,8 @@ namespace GreenLightProject.GameGraph
                         0,
                         b.VertexCount,
                         vertSize,
-                        SetDataOptions.NoOverwrite);
+                        Options);
+                    Options = SetDataOptions.NoOverwrite;
 
                     // Two triangles per quad and four vertices per quad, so the triangle count is
                     // VertexCount / 2. For example 12 vertices give 3 quads and 6 triangles.

@@ -62,7 +62,7 @@ namespace GreenLightProject.GameGraph
         {
             m_Feedbacks = new List<Feedback>();
             m_SoundTimer = new Timer(1); 
-            m_DangerTimer = new Timer(1);
+            m_DangerTimer = new Timer(10);
             m_DangerSignaled = false;
             m_Suspended = false;
             m_SoundPan = 0;

@@ -179,7 +179,7 @@ namespace GreenLightProject.GameGraph
                     // The current batch is ended and restarted so the gray shader applies to the
                     // icon alone; the batch is left begun with default settings for callers.
                     batch.End();
-                    batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+                    batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
                     m_GrayShader.Begin();
                     m_GrayShader.CurrentTechnique.Passes[0].Begin();
 

@@ -285,7 +285,7 @@ namespace GreenLightProject.GameGraph
 
                 float alph = m_Alpha * 0.5f * m;
                 if (Bloom)
-                    alph = 0.5f;
+                    alph *= 0.5f;
 
                 batch.Draw(m_OffScreen, frome,
                             new Microsoft.Xna.Framework.Rectangle?(new Rectangle(0, 0, 128, 128)),

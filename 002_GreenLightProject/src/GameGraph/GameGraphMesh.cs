@@ -325,9 +325,8 @@ namespace GreenLightProject.GameGraph
 
                     SetupCurve(curve, node, link);
 
-                    // There are 32 segments per unit of curve length. A link shorter than 1/32
-                    // gives zero points, and that leads to a divide by zero in the step below.
-                    points = (int)(gnode_link.m_Length * 32.0f);
+                    // There are 32 segments per unit of curve length, and at least one.
+                    points = MathsHelp.Max((int)(gnode_link.m_Length * 32.0f), 1);
 
                     coml = new Vector4(1.0f,1.0f,1.0f,1.0f);
                     comr = new Vector4(1.0f,1.0f,1.0f,1.0f);

@@ -373,8 +373,8 @@ namespace GreenLightProject.GameGraph
 
         public bool IsGreenForSource(GameNode node)
         {
-            // Throws if no entrance has been set and the node is not green for all.
-            if ((node == m_GreenEntrance.From) || m_GreenForAll)
+            // A node green for all needs no entrance set.
+            if (m_GreenForAll || (node == m_GreenEntrance.From))
             {
                 return true;
             }
@@ -424,7 +424,7 @@ namespace GreenLightProject.GameGraph
                         // Capacity is one car per 0.1 of length after a 0.09 margin, e.g. length
                         // 0.5 allows 4 cars.
                         int maxpop = (int)((link.m_Length - 0.09f) / 0.1f);
-                        if (link.Population() <= maxpop)
+                        if (link.Population() < maxpop)
                         {
                             bestD = link.m_GroupDistance[Group];
                             // The second best is only the previous leader as the loop goes, not a

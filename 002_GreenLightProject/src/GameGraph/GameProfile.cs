@@ -331,9 +331,6 @@ namespace GreenLightProject.GameGraph
 			// Loaded volumes are clamped to 0..1 and applied to the audio manager.
 			ChangeMusicVol( 0.0f ); //ensure this saturates
 			ChangeSfxVol( 0.0f );
-			// The competence level is not kept from the file; each load starts at level 1.
-			m_Data.CompetenceLevel = 1;
-
 			base.LoadData( InputFile );
 		}
 

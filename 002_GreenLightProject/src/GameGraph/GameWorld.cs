@@ -477,7 +477,8 @@ namespace GreenLightProject.GameGraph
                     if (m_DisableOnZoom)
                     {
                         DisableLink(m_DisableNodeFrom, m_DisableNodeTo);
-                        m_CameraRecoil = false;
+                        m_DisableOnZoom = false;
+                        m_CameraRecoil = true;
                         m_CameraRecoilTimer = new Timer(0.5f);
 
                     }
@@ -770,7 +771,7 @@ namespace GreenLightProject.GameGraph
                     {
                         // Cars already on the link count toward the limit, so reseeding does not
                         // exceed it.
-                        if (link.Population() <= maxnumber)
+                        if (link.Population() < maxnumber)
                         {
                             Entity first = link.LocateFirstAfter(-1);
                             float maxdist = link.m_Length - 0.1f;

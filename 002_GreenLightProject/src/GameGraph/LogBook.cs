@@ -68,7 +68,10 @@ namespace GreenLightProject.GameGraph
         /// </summary>
         public void AddEntry(LogBookEntry entry)
         {
-            m_List.Add(entry);
+            lock (this)
+            {
+                m_List.Add(entry);
+            }
             ThreadManager.GetInstance().AddCommand(new ThreadCommandLogBook());
         }
 
@@ -122,7 +125,11 @@ namespace GreenLightProject.GameGraph
         public override void SaveData(FileStream OutputFile)
         {
             XmlSerializer Serializer = new XmlSerializer(typeof(List<LogBookEntry>));
-            Serializer.Serialize(OutputFile, m_List);
+            // Held while the list is written, so an entry added meanwhile waits for its own save.
+            lock (this)
+            {
+                Serializer.Serialize(OutputFile, m_List);
+            }
             base.SaveData(OutputFile);
         }
 

@@ -412,7 +412,7 @@ namespace GreenLightProject.GameGraph
         public override void Update(float fTime)
         {
             // test if we got the state we need
-            if (PerformanceFeedback.EndGame == true && State != PerformanceState.Execute)
+            if (PerformanceFeedback.EndGame == true && State == PerformanceState.Idle)
             {
                 // pushed at once, reset
                 ResetTimer();

@@ -389,7 +389,7 @@ namespace GreenLightProject.GameGraph
                             {
                                 k = 3;
                             }
-                            Cue snd = AudioManager.GetInstance().PlayFXCue(m_CarSounds[i * 10 + k]);
+                            Cue snd = AudioManager.GetInstance().PlayFXCuePan(m_CarSounds[i * 10 + k], m_SoundPan);
                             // The pitch climbs through 0 to 9 within each block of ten cars.
                             snd.SetVariable("CueOutPitch", (float)(m_TopCarSequence % 10));
                            
@@ -436,7 +436,7 @@ namespace GreenLightProject.GameGraph
                                     Bonus = 25000;
                                     m_Feedback.AddTextItem(new Vector2(640f, 675f), new Vector2(0.0f, 20.0f), "Blue Oyster (+25000)", 4f);
                                 }
-                                AudioManager.GetInstance().PlayFX("Score10");
+                                AudioManager.GetInstance().PlayFXCuePan("Score10", m_SoundPan);
 
                                 // Add 10 to the last entry in the exit log.
                                 m_CarsExit[m_CarsExit.Count - 1] += 10;

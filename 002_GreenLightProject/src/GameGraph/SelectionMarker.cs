@@ -155,7 +155,7 @@ namespace GreenLightProject.GameGraph
                         break;
                     case MarkerRotate.Screen:
                         Vector3 VD = new Vector3(0, 0, 1.0f);
-                        VD = Vector3.Transform(VD, WorldToLocal);
+                        VD = Vector3.TransformNormal(VD, WorldToLocal);
                         Dir = new Vector2(VD.X, VD.Z);
                         break;
                 }

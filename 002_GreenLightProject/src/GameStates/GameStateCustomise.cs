@@ -59,6 +59,7 @@ namespace GreenLightProject.GameStates
         public override void Shutdown()
         {
             GameProfile.GetInstance().Save();
+            m_SpriteBatch.Dispose();
             base.Shutdown();
         }
 

@@ -55,6 +55,7 @@ namespace GreenLightProject.GameStates
                 m_Hud.Shutdown();
                 m_Hud = null;
             }
+            m_SpriteBatch.Dispose();
 
             base.Shutdown();
         }

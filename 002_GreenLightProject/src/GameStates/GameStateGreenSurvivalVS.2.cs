@@ -1222,7 +1222,7 @@ namespace GreenLightProject.GameStates
                 lDir = new Vector2( sinL, -cosL );
                 m_PieLimitDir.SetValue( lDir );
 
-                m_SpriteBatch.Begin( SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None );
+                m_SpriteBatch.Begin( SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None );
 
                 m_GrayPieFX.Begin();
                 m_GrayPieFX.CurrentTechnique.Passes[ 0 ].Begin();

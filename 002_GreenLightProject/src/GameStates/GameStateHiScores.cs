@@ -135,6 +135,7 @@ namespace GreenLightProject.GameStates
 		public override void Shutdown()
 		{
 			m_HudPage.Shutdown();
+			m_SpriteBatch.Dispose();
 			
 			base.Shutdown();
 		}
@@ -868,7 +869,7 @@ namespace GreenLightProject.GameStates
 			//	Draw name entry
 			if (m_CurrentEntry != null)
 			{
-				if (-1 != m_NameCursor)
+				if (-1 != m_NameCursor && m_NameCursor < m_NameItem.Text.Length)
 				{
 					Vector2		HotPos = m_NameItem.Centre - (m_NameItem.GetFont().MeasureString(m_NameItem.Text) * 0.5f);
 
@@ -885,8 +886,7 @@ namespace GreenLightProject.GameStates
 					float	Test = (float)System.Math.Sin((double)(m_TimeAcc * 4.0f));
 					if (Test < -0.2f) HotCol = Color.Black;
 
-					// Assumes m_NameCursor is less than the text length; an empty name would throw
-					// here.
+					// An empty name has no character under the cursor, so none is drawn.
 					string		HotChar = m_NameItem.Text.Substring(m_NameCursor, 1);
 					
 					m_SpriteBatch.DrawString(m_NameItem.GetFont(), HotChar, HotPos, HotCol);

@@ -91,8 +91,11 @@ namespace GreenLightProject.GameStates
                 }
             } 
 
-            // The stored or default index must be within the filtered list; it is not clamped
-            // here.
+            // The stored or default index is held within the filtered list.
+            if (m_Selected >= m_ActiveGameData.Count)
+            {
+                m_Selected = m_ActiveGameData.Count - 1;
+            }
             m_SelectedGroup = m_ActiveGameData[m_Selected].HudId;
         }
 

@@ -40,6 +40,7 @@ namespace GreenLightProject.GameStates {
 
 		public override void Shutdown() {
 			if (m_Page != null) m_Page.Shutdown();
+			m_SpriteBatch.Dispose();
 			base.Shutdown();
 		}
 

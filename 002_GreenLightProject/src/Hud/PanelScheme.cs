@@ -46,14 +46,14 @@ namespace GreenLightProject.Hud
         }
 
         /// <summary>
-        /// The caller's batch must already be begun. It is restarted in Deferred mode so that the
+        /// The caller's batch must already be begun. It is restarted in Immediate mode so that the
         /// effect pass set up below applies to these sprites, and it is begun again with default
         /// settings at the end so the caller can keep drawing.
         /// </summary>
         public void DrawPanel(SpriteBatch batch, Vector2 Position, Vector2 Size, Color Col)
         {
             batch.End();
-            batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.None);
+            batch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
 
             // for special trea
             m_Effect.Begin();
@@ -95,7 +95,7 @@ namespace GreenLightProject.Hud
             l_Start.Y += Size.Y - m_SideSize.Y;
             l_End = Position;
             l_End.X = l_Start.X + Size.Y - (m_CornerSize.Y * 2);
-            l_End.Y = l_Start.Y + m_SideSize.X;
+            l_End.Y = l_Start.Y + m_SideSize.Y;
             l_Target = new Rectangle((int)l_Start.X, (int)l_Start.Y, (int)(l_End.X - l_Start.X), (int)(l_End.Y - l_Start.Y));
             batch.Draw(m_Side, l_Target, m_SideRectangle, Col, -(float)Math.PI * 0.5f, new Vector2(0, 0), SpriteEffects.FlipVertically, 0);
 

@@ -15,6 +15,10 @@ namespace Microsoft.Xna.Framework.Graphics
         {
         }
 
+        public void Dispose()
+        {
+        }
+
         internal static void BeginFrame()
         {
             lock (s_Lock)
