@@ -40,8 +40,7 @@ namespace NodeGraphNS
         {
             float sin = (float)Math.Sin(Ang);
             float cos = (float)Math.Cos(Ang);
-            Vector2 ret = new Vector2(At.X * cos - At.Y * sin, At.X * sin + At.Y * cos);
-            return ret;
+            return new Vector2(At.X * cos - At.Y * sin, At.X * sin + At.Y * cos);
         }
         public Vector2 Direction(int i)
         {

@@ -72,7 +72,7 @@ namespace NodeGraphNS
             node.SetName("HelpEnd");
             node.SetVector2(HelpEnd);
             linknode.AddChild(node);
-            linknode.AddStringChild("Type", ((LinkType)Type).ToString());
+            linknode.AddStringChild("Type", Type.ToString());
         }
 
     }
