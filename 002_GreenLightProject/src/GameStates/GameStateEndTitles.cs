@@ -225,7 +225,7 @@ namespace GreenLightProject.GameStates
 					break;
 			}
 
-			int MaxSize = 0;
+			int PageIndex = 0;
 
 			foreach(TitlePageEntry Entry in m_CurrentTitles)
 			{
@@ -233,10 +233,10 @@ namespace GreenLightProject.GameStates
 
 				// Only the newest page fades in; during fade-out every stacked page fades
 				// together.
-				if(MaxSize == m_CurrentTitles.Count-1 || m_TitleState == FrontTitleState.FadeOut)
+				if(PageIndex == m_CurrentTitles.Count-1 || m_TitleState == FrontTitleState.FadeOut)
 					Alpha = CurrentAlpha;
 
-				MaxSize++;
+				PageIndex++;
 				Entry.HudPage.Draw(m_SpriteBatch, Alpha);
 			}
 			

@@ -47,9 +47,6 @@ namespace GreenLightProject.GameStates
 
         public override bool Draw(HudTableRowItem RowItem, Vector2 Pos, Vector2 Dim, SpriteBatch Batch, Vector4 Col)
         {
-            Vector2 halfSize = new Vector2(m_Texture.Width, m_Texture.Height);
-            Vector2 centre = Pos + Dim * 0.5f;
-
             Rectangle texRect = new Rectangle(0, 0, m_Texture.Width, m_Texture.Height);
             // The destination is square, using the row height for both sides, and is raised 4
             // pixels.
@@ -208,9 +205,6 @@ namespace GreenLightProject.GameStates
 
         public override bool Draw(HudTableRow Row, Vector2 Pos, Vector2 Dim, SpriteBatch Batch, float Alpha)
         {
- 
-            Vector2 halfSize = new Vector2(m_Texture.Width, m_Texture.Height);
-
             Rectangle texRect = new Rectangle(0, 0, m_Texture.Width, m_Texture.Height);
             // The highlight extends 4 pixels past each side of the row.
             Rectangle destRect = new Rectangle((int)Pos.X-4, (int)Pos.Y, (int)Dim.X+8, (int)Dim.Y);

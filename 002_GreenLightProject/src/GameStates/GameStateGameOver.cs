@@ -228,16 +228,16 @@ namespace GreenLightProject.GameStates
                         break;
                 }
 
-                Vector2 VectorA = MsgLocation;
-                Vector2 DimensionB = TextFont.MeasureString(m_Format.c_str());
+                Vector2 LinePos = MsgLocation;
+                Vector2 ValueSize = TextFont.MeasureString(m_Format.c_str());
  
-                m_SpriteBatch.DrawString(TextFont, m_ReportItems[LineIndex].Name, VectorA, TextColour);
+                m_SpriteBatch.DrawString(TextFont, m_ReportItems[LineIndex].Name, LinePos, TextColour);
                 // Right-aligns the value. With a 400 px column and a 90 px value, the value starts
                 // 310 px after the name.
-                VectorA.X += (Dimensions.X - DimensionB.X);
-                VectorA.X = (int)(VectorA.X);
+                LinePos.X += (Dimensions.X - ValueSize.X);
+                LinePos.X = (int)(LinePos.X);
  
-                m_SpriteBatch.DrawString(TextFont, m_Format.c_str(), VectorA, TextColour);
+                m_SpriteBatch.DrawString(TextFont, m_Format.c_str(), LinePos, TextColour);
 
                 MsgLocation.Y += (Dimensions.Y * m_ReportItems[LineIndex].Advance);
             }

@@ -185,7 +185,7 @@ namespace GreenLightProject.GameStates
 
 
             // Restart the initial car
-            if ((int)m_InitialEntity.State() == 0)
+            if (m_InitialEntity.State() == EntityMoveState.EndOfTrip)
             {
 
                 GameNode dest = m_InitialEntity.LastLink().DestNode;
@@ -264,8 +264,8 @@ namespace GreenLightProject.GameStates
                         Rectangle destRect = new Rectangle(0, 0, 1280, 720);
 
                             m_SpriteBatch.Draw(m_Texture, destRect,
-                                new Microsoft.Xna.Framework.Rectangle?(sourceRect),
-                                new Microsoft.Xna.Framework.Graphics.Color(0f, 0f, 0f, 1f - fadeAlpha));
+                                sourceRect,
+                                new Color(0f, 0f, 0f, 1f - fadeAlpha));
             
 
             m_SpriteBatch.End();

@@ -47,7 +47,7 @@ namespace GreenLightProject.GameStates
         /// <summary>
         /// Rotation per 1/60 s for a wave RotationSpeed of 1.
         /// </summary>
-        const float RotationStep = 0.0002727075f;
+        protected const float RotationStep = 0.0002727075f;
 
         /// <summary>
         /// The world's backdrop colour, which the wave bonus brightens.

@@ -165,11 +165,11 @@ namespace GreenLightProject.GameStates
 
             // Links from the data file are used as listed. Without that node, every link between
             // non-terminal nodes of world 0 is a candidate.
-            PropertyNode DisableScore = PDoc.GetRoot().FindChildByName( "DisableLinks" );
+            PropertyNode DisableLinksNode = PDoc.GetRoot().FindChildByName( "DisableLinks" );
 
-            if( DisableScore != null )
+            if( DisableLinksNode != null )
             {
-                foreach( PropertyNode node in DisableScore.Children() )
+                foreach( PropertyNode node in DisableLinksNode.Children() )
                 {
                     DisableLinkEntry entry = new DisableLinkEntry();
                     PropertyNode From = node.FindChildByName( "From" );
@@ -338,7 +338,7 @@ namespace GreenLightProject.GameStates
             HazardTextUpdate( fDeltaTime );
 
             //Natural deceleration of rotation
-            float rotateDec = 0.0002727075f;
+            float rotateDec = RotationStep;
             //Apply dec to rotation value
             float rotate = rotateDec * Wave( m_Wave ).RotationSpeed;
             if( Wave( m_Wave ).RotationSpeed < 0.0f )
@@ -671,13 +671,13 @@ namespace GreenLightProject.GameStates
                         if( m_AmbEntity.Count > 0 )
                         {
                             m_AmbTolerance.Update( fDeltaTime );
-                            int i2 = 0;
+                            int team = 0;
                             bool bRespawn = false;
                             foreach( Entity an in m_AmbEntity )
                             {
                                 if( an.State() == EntityMoveState.EndOfTrip )
                                 {
-                                    if( m_AmbValid[ i2 ] == true )
+                                    if( m_AmbValid[ team ] == true )
                                     {
                                         if( m_FxCue != null )
                                         {
@@ -687,17 +687,17 @@ namespace GreenLightProject.GameStates
                                         AudioManager.GetInstance().PlayFX( "AmbSuccess" );
                                         Achievements.GetInstance().Activate( "amb_success" );
 
-                                        m_TeamCards[ i2 ].FlashColour = new Vector4( 0.5f, 1.0f, 0.5f, 1.0f );
-                                        m_TeamCards[ i2 ].FlashTimer = new Timer( 1.0f );
-                                        m_WorldList[ i2 ].NukeCars( 0.5f );
+                                        m_TeamCards[ team ].FlashColour = new Vector4( 0.5f, 1.0f, 0.5f, 1.0f );
+                                        m_TeamCards[ team ].FlashTimer = new Timer( 1.0f );
+                                        m_WorldList[ team ].NukeCars( 0.5f );
 
-                                        m_AmbValid[ i2 ] = false;
+                                        m_AmbValid[ team ] = false;
                                         m_AmbTolerance = new Timer( 0.3f );
 
                                         // If the other team's ambulance is still valid, the bonus
                                         // keeps running so it gets its chance. If it is not, the
                                         // round moves on.
-                                        if( m_AmbValid[ 1 - i2 ] == true )
+                                        if( m_AmbValid[ 1 - team ] == true )
                                         {
                                             break;
                                         }
@@ -717,7 +717,7 @@ namespace GreenLightProject.GameStates
                                         }
                                     }
                                 }
-                                i2++;
+                                team++;
                             }
                             // When exactly one team has scored, the bonus ends once the 0.3 s
                             // tolerance has passed, even if the other ambulance is still driving.
@@ -860,7 +860,7 @@ namespace GreenLightProject.GameStates
             }
         }
 
-        void SetupHazardText( int TeamID, Affector remAff )
+        void SetupHazardText( int TeamID, Affector aff )
         {
             m_HazardHud.Clear();
 
@@ -868,8 +868,8 @@ namespace GreenLightProject.GameStates
             // caused it and the hazard it produced.
             if( TeamID == 1 )
             {
-                m_HazardText0.Text = "10 " + GameProfile.GroupColorName( remAff.m_CarGroup ) + " cars";
-                m_HazardText1.Text = m_AffectNames[ ( int )remAff.m_Affect ];
+                m_HazardText0.Text = "10 " + GameProfile.GroupColorName( aff.m_CarGroup ) + " cars";
+                m_HazardText1.Text = m_AffectNames[ ( int )aff.m_Affect ];
 
                 HazardHudItem item = new HazardHudItem();
                 item.Timer = new TimerASR( 0.5f, 2.0f, 0.5f );
@@ -888,8 +888,8 @@ namespace GreenLightProject.GameStates
             }
             else
             {
-                m_HazardText1.Text = "10 " + GameProfile.GroupColorName( remAff.m_CarGroup ) + " cars";
-                m_HazardText0.Text = m_AffectNames[ ( int )remAff.m_Affect ];
+                m_HazardText1.Text = "10 " + GameProfile.GroupColorName( aff.m_CarGroup ) + " cars";
+                m_HazardText0.Text = m_AffectNames[ ( int )aff.m_Affect ];
 
                 HazardHudItem item = new HazardHudItem();
 
@@ -1173,29 +1173,29 @@ namespace GreenLightProject.GameStates
 
             // Expired icons sink 64 px and flicker quickly as they fade over their one-second
             // timer.
-            foreach( Affector Whirl in Card.AffectorsExpire )
+            foreach( Affector aff in Card.AffectorsExpire )
             {
-                Texture2D tex = m_AffectIcons[ ( int )Whirl.m_Affect ];
-                float amt = Whirl.m_Timer.Progress();
-                Color color = new Color( GameProfile.GroupColor( Whirl.m_CarGroup ) );
+                Texture2D tex = m_AffectIcons[ ( int )aff.m_Affect ];
+                float amt = aff.m_Timer.Progress();
+                Color color = new Color( GameProfile.GroupColor( aff.m_CarGroup ) );
                 float sineFade = ( float )Math.Sin( amt * 50.0f ) * 0.5f + 0.5f;
                 sineFade *= ( 1.0f - amt );
 
                 color.A = ( byte )( sineFade * 255.0f );
                 Rectangle iconRect = new Rectangle( 0, 0, 64, 64 );
-                m_SpriteBatch.Draw( tex, finalPos + new Vector2( Whirl.m_CurrentY * dir, amt * 64.0f ), iconRect, color );
+                m_SpriteBatch.Draw( tex, finalPos + new Vector2( aff.m_CurrentY * dir, amt * 64.0f ), iconRect, color );
             }
             // The caller's open sprite batch is ended here so each active icon can be drawn in its
             // own batch with the pie shader. A batch is reopened at the end, so the caller must
             // have Begin active before calling and must call End afterwards.
             m_SpriteBatch.End();
 
-            foreach( Affector Dotted in Card.Affectors )
+            foreach( Affector aff in Card.Affectors )
             {
-                Texture2D tex = m_AffectIcons[ ( int )Dotted.m_Affect ];
-                float amt = Dotted.m_Timer.Progress();
+                Texture2D tex = m_AffectIcons[ ( int )aff.m_Affect ];
+                float amt = aff.m_Timer.Progress();
 
-                Vector4 groupColor = GameProfile.GroupColor( Dotted.m_CarGroup );
+                Vector4 groupColor = GameProfile.GroupColor( aff.m_CarGroup );
                 // In the bloom pass the icons are drawn at reduced alpha.
                 if( Bloom )
                 {
@@ -1203,9 +1203,9 @@ namespace GreenLightProject.GameStates
                 }
 
                 // New icons fade from white to their group colour over the enter timer.
-                if( !Dotted.m_EnterTimer.IsFinished() )
+                if( !aff.m_EnterTimer.IsFinished() )
                 {
-                    float left = Dotted.m_EnterTimer.Progress();
+                    float left = aff.m_EnterTimer.Progress();
                     Vector4 general = new Vector4( 1.0f, 1.0f, 1.0f, 1.0f );
                     groupColor = general * ( 1.0f - left ) + groupColor * left;
                 }
@@ -1227,7 +1227,7 @@ namespace GreenLightProject.GameStates
                 m_GrayPieFX.Begin();
                 m_GrayPieFX.CurrentTechnique.Passes[ 0 ].Begin();
 
-                m_SpriteBatch.Draw( tex, finalPos + new Vector2( Dotted.m_CurrentY * dir, 0.0f ), iconRect, color );
+                m_SpriteBatch.Draw( tex, finalPos + new Vector2( aff.m_CurrentY * dir, 0.0f ), iconRect, color );
 
                 m_GrayPieFX.CurrentTechnique.Passes[ 0 ].End();
                 m_GrayPieFX.End();

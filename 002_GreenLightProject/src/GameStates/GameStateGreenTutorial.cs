@@ -30,7 +30,7 @@ namespace GreenLightProject.GameStates
             m_Script = new SimpleScript("GreenLightProject.GameStates.");
             // Script commands cast ContextData back to GameStateGreenTutorial in Setup, so this
             // must be set before any command runs.
-            m_Script.ContextData = (object)this;
+            m_Script.ContextData = this;
             // Stays in menu mode while DoInit builds the world; DoInit clears it just before
             // calling the base.
             m_MenuMode = true;
@@ -120,11 +120,11 @@ namespace GreenLightProject.GameStates
             // The request is a struct, reused here for both commands.
             GameStateStackRequest R;
 
-            R.State = (GameStateBase)front;
+            R.State = front;
             R.Action = GameStateAction.ClearAndPush;   
             GameStateStack.GetInstance().AddCommand(R);
 
-            R.State = (GameStateBase)menu;
+            R.State = menu;
             R.Action = GameStateAction.Push;
             GameStateStack.GetInstance().AddCommand(R);
 		}

@@ -379,7 +379,7 @@ namespace GreenLightProject.GameStates
 					
 					GameStateStackRequest	Request;
 					
-					// Clear then Push queues a full stack reset before the menu opens, so this
+					// DestroyToRoot then Push queues a full stack reset before the menu opens, so this
 					// screen is dropped.
 					Request.State = null;
 					Request.Action = GameStateAction.DestroyToRoot;
@@ -883,7 +883,7 @@ namespace GreenLightProject.GameStates
 
 					// Makes the cursor character blink; it turns black whenever sin falls below
 					// -0.2.
-					float	Test = (float)System.Math.Sin((double)(m_TimeAcc * 4.0f));
+					float	Test = (float)System.Math.Sin(m_TimeAcc * 4.0f);
 					if (Test < -0.2f) HotCol = Color.Black;
 
 					// An empty name has no character under the cursor, so none is drawn.

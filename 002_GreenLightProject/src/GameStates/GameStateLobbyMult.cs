@@ -147,8 +147,8 @@ namespace GreenLightProject.GameStates
 			int ReadyCount = 0;
 			int Count = 0;
 
-			bool FoundSomeSade0 = false;
-			bool FoundSomeSade1 = false;
+			bool FoundTeam1 = false;
+			bool FoundTeam0 = false;
 
 			for(int i = 0; i < 4; i++)
 			{
@@ -158,8 +158,8 @@ namespace GreenLightProject.GameStates
 					// Odd slots (1, 3) count toward one side and even slots (0, 2) toward the
 					// other; in VS both sides must be present, e.g. pads 0 and 2 alone fail, pads
 					// 0 and 1 pass.
-					FoundSomeSade0 |= ((i%2) == 1);
-					FoundSomeSade1 |= ((i%2) == 0);
+					FoundTeam1 |= ((i%2) == 1);
+					FoundTeam0 |= ((i%2) == 0);
 
 					Count++;
 					if(m_ReadyList[i])
@@ -169,7 +169,7 @@ namespace GreenLightProject.GameStates
 		
 			bool EqualTeams = true;
 			if(ModeVS)
-				EqualTeams = FoundSomeSade0 == FoundSomeSade1;	
+				EqualTeams = FoundTeam1 == FoundTeam0;	
 			
 			if(Count > 1 && Count == ReadyCount)
 				return EqualTeams;
@@ -184,13 +184,13 @@ namespace GreenLightProject.GameStates
 			InputPlayer Master = InputManager.GetInstance().DirectPadStateMaster();
 
 			bool ReadyStart = VerifyAllReady();
-			// Local despite the m_ prefix; the master index is re-read every frame.
-			int m_MasterIndex = InputManager.GetInstance().MasterIndex();
+			// The master index is re-read every frame.
+			int MasterIndex = InputManager.GetInstance().MasterIndex();
 
 			// The master's join group doubles as the start prompt, visible only while the lobby
 			// can start.
-			m_HudPlayer[m_MasterIndex].JoinUtil.Enabled = ReadyStart;
-			m_HudPlayer[m_MasterIndex].JoinUtil.Text = "map selection";
+			m_HudPlayer[MasterIndex].JoinUtil.Enabled = ReadyStart;
+			m_HudPlayer[MasterIndex].JoinUtil.Text = "map selection";
 
 			// Input is ignored while another state (such as a keyboard or menu overlay) sits above
 			// this one, but the HUD still refreshes below.

@@ -112,8 +112,8 @@ namespace GreenLightProject.GameStates {
 					if (m_IsMainMenu) {
 						LorvoTec.AudioManager.GetInstance().PlayFX("TickNo");
 						GameStateTitle title = new GameStateTitle();
-						// The same request object is sent again as a PUSH of the title screen
-						// after the POP.
+						// The same request object is sent again as a Push of the title screen
+						// after the Pop.
 						cmd.State = title;
 						cmd.Action = LorvoTec.GameStateAction.Push;
 						LorvoTec.GameStateStack.GetInstance().AddCommand(cmd);

@@ -120,8 +120,8 @@ namespace GreenLightProject.GameStates
 
             m_SpriteBatch = new SpriteBatch(m_Graphics.GraphicsDevice);
 
-            PropertyDoc l_CampaignDoc = LorvoTec.PropertyDocCache.GetInstance().PropertyDoc("Data\\HudPages\\StartScreenLayout");
-            m_HudPage = HudPage.LoadFromDoc(l_CampaignDoc);
+            PropertyDoc l_StartScreenDoc = LorvoTec.PropertyDocCache.GetInstance().PropertyDoc("Data\\HudPages\\StartScreenLayout");
+            m_HudPage = HudPage.LoadFromDoc(l_StartScreenDoc);
             m_HudPage.ResetItems();
 
             m_Random = new System.Random();
@@ -264,8 +264,8 @@ namespace GreenLightProject.GameStates
             // Clear out any old screens and hard reset.
             l_Request.Action = GameStateAction.DestroyToRoot;
             GameStateStack.GetInstance().AddCommand(l_Request);
-            GameStateMenu l_Campaign = new GameStateMenu();
-            l_Request.State = l_Campaign;
+            GameStateMenu l_Menu = new GameStateMenu();
+            l_Request.State = l_Menu;
             l_Request.Action = GameStateAction.Push;
             GameStateStack.GetInstance().AddCommand(l_Request);
         }

@@ -16,7 +16,7 @@ namespace GreenLightProject.GameStates
         public float Value;
 
         /// <summary>
-        /// A transition value used to do number tweens.
+        /// How many line heights the next record drops below this one.
         /// </summary>
         public float Advance;
 
@@ -29,7 +29,7 @@ namespace GreenLightProject.GameStates
         {
             this.Name = N;
             this.Value = V;
-            // Advance starts at 1, so the value shows as already fully tweened until reset.
+            // Advance starts at 1: the next record follows on the next line.
             this.Advance = 1.0f;
         }
     }
