@@ -171,9 +171,8 @@ namespace GreenLightProject.GameGraph
             m_Group = Group;
             m_EntityType = 0;
             m_LastNode = TermNode;
-            GameNodeLink link = Link;
-            m_Position = link.m_Curve.GetPoint(0);
-            m_Direction = link.m_Curve.GetTangent(0);
+            m_Position = Link.m_Curve.GetPoint(0);
+            m_Direction = Link.m_Curve.GetTangent(0);
             m_CurveAdvance = 0;
             m_NextLink = null;
             m_EntityVariation = 0;
@@ -199,7 +198,7 @@ namespace GreenLightProject.GameGraph
 
             m_NotMovingGauge = 0;
 
-            AttachTo(link);
+            AttachTo(Link);
         }
 
         public void Shutdown()
@@ -390,12 +389,12 @@ namespace GreenLightProject.GameGraph
                             {
                                 // Keeps a gap of 0.10 behind the entity in front, or 0.05 when
                                 // this entity came from a spawn node.
-                                float Percent = 0.10f;
+                                float Gap = DistBetween;
                                 if (m_LastNode.IsSpawn())
                                 {
-                                    Percent /= 2;
+                                    Gap /= 2;
                                 }
-                                LimitDistance = m_EntityInFront.LinkDistance() - Percent;
+                                LimitDistance = m_EntityInFront.LinkDistance() - Gap;
                             }
                         }
 
@@ -673,7 +672,7 @@ namespace GreenLightProject.GameGraph
             {
                 // Mood level rises with life and saturates at 120 seconds. The division bends it
                 // upward, so 60 seconds gives 0.5/0.875 ≈ 0.57, which is mood index 1 of 0 to 3.
-                float moodFract = ((float)(m_EntityLife) / (360f / 3f));
+                float moodFract = (m_EntityLife / (360f / 3f));
                 moodFract = moodFract > 1 ? 1 : moodFract;
                 moodFract = moodFract / (0.75f + 0.25f * moodFract);
                 m_EntityVariation = (int)(((moodFract) * 3));

@@ -223,9 +223,7 @@ namespace GreenLightProject.GameGraph
             if (!bucket.AcceptColour)
             {
                 //White-out
-                int g = 255;
-                byte b = (byte)g;
-                col.B = col.G = col.R = b;
+                col.B = col.G = col.R = 255;
             }
                 
             AddBucketQuad(Position, Direction, sz, bucket, col, Frame);

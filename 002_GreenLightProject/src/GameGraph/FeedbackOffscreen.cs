@@ -141,9 +141,6 @@ namespace GreenLightProject.GameGraph
 
         public override void Draw(SpriteBatch batch, Camera Cam, bool Bloom)
         {
-            const float width = 600;
-            const float height = 600;
-
             // Cleared each draw so Update fades the pointer out once it stops being needed.
             m_WasIn = false;
 
@@ -156,24 +153,16 @@ namespace GreenLightProject.GameGraph
                     pos2D = pos2D - dir2D * 16f;
                 }
 
-                float tempDist = dist / 32f;
-                float tempDist2 = MathsHelp.Min(tempDist, 1f);
-
                 Vector4 cole = GameProfile.GroupColor(m_CarColour);
-                cole.W = m_Alpha * tempDist2; ;
+                cole.W = m_Alpha * MathsHelp.Min(dist / 32f, 1f);
 
                 if (Bloom)
                     cole.W = cole.W * 0.5f;
 
                 m_WasIn = true;
 
-                int icon_size = m_CarIcon.Width;
-
                 float r = (float)(System.Math.Atan2(dir2D.Y, dir2D.X) + MathHelper.PiOver2);
-                Rectangle sourceRect;
-                sourceRect = new Rectangle(0, 0, 64, 64);
-
-                sourceRect = new Rectangle(0, 0, 64, 64);
+                Rectangle sourceRect = new Rectangle(0, 0, 64, 64);
 
                 {
                     // The current batch is ended and restarted so the gray shader applies to the

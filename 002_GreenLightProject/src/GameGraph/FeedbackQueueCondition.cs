@@ -34,11 +34,11 @@ namespace GreenLightProject.GameGraph
         Texture2D m_TextureAtten;
         Texture2D m_OffScreen;
 
-        public FeedbackQueueCondition(SpawnQueue link, int PopulationMin, int PopulationMax)
+        public FeedbackQueueCondition(SpawnQueue queue, int PopulationMin, int PopulationMax)
         {
             AfterHud = true;
             Bloom = true;
-            m_Que = link;
+            m_Que = queue;
             // Span is Max minus Min, so PopulationMax equal to PopulationMin makes it zero and the
             // intensity division below gives infinity, which the clamp then caps at 1.
             m_PopulationSpan = (float)(PopulationMax - PopulationMin);
@@ -84,9 +84,6 @@ namespace GreenLightProject.GameGraph
                     if (mngr.DangerSignaled())  // Only occasionally flash up the hazard
                     {
                         Vector2 pos = m_Que.EntryLink.m_Curve.GetPoint(0.5f);
-                        Vector2 dir = m_Que.EntryLink.m_Curve.GetTangent(0.5f);
-
-                        Vector2 norm = NodeHelper.Right(dir);
 
                         AddRingPos(1f, 0.5f, pos);
                     }

@@ -231,8 +231,7 @@ namespace GreenLightProject.GameGraph
             int colr = dist_int % 256;
             int colg = (dist_int / 256) % 256;
             int colb = (dist_int / 65536) % 256;
-            Color col = new Color((byte)colr, (byte)colg, (byte)colb, 255);
-            return col;
+            return new Color((byte)colr, (byte)colg, (byte)colb, 255);
         }
         private static Color GetColour(GameNode gnode)
         {

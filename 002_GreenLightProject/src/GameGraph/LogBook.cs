@@ -77,7 +77,7 @@ namespace GreenLightProject.GameGraph
 
         public void DumpEntries()
         {
-            ((TextConsole)LorvoTec.Debug.GetInstance()).AddText("Log Book Dump ---------------------");
+            LorvoTec.Debug.GetInstance().AddText("Log Book Dump ---------------------");
             String ModeString, EntryString;
 
             foreach (LogBookEntry Entry in m_List)
@@ -91,22 +91,22 @@ namespace GreenLightProject.GameGraph
                     + Entry.Map + " | " + Entry.Duration + "secs | " 
                     + Entry.Cars + "cars | "  + Entry.AmbCount + "ambs";
                 
-                ((TextConsole)LorvoTec.Debug.GetInstance()).AddText(EntryString);
+                LorvoTec.Debug.GetInstance().AddText(EntryString);
             }
-            ((TextConsole)LorvoTec.Debug.GetInstance()).AddText("End of Log Book -------------------");
+            LorvoTec.Debug.GetInstance().AddText("End of Log Book -------------------");
         }
 
         public void DoSave()
         {
             // The container is committed straight after writing, so the file lands in the storage
             // device and not just the stream.
-            StorageManager.GetInstance().SaveStorage("LogBook.xml", (StorageConsumer) this);
+            StorageManager.GetInstance().SaveStorage("LogBook.xml", this);
             StorageManager.GetInstance().CommitContainer();
         }
 
         public void Load()
         {
-            StorageManager.GetInstance().LoadStorage("LogBook.xml", (StorageConsumer)this);
+            StorageManager.GetInstance().LoadStorage("LogBook.xml", this);
         }
 
         public override void LoadData(FileStream InputFile)

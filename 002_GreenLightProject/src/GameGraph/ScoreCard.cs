@@ -269,9 +269,7 @@ namespace GreenLightProject.GameGraph
             {
                 for (int j = 0; j < 10; j++)
                 {
-                    int jj = j;
-                    string s = "CarOut" + i.ToString() + "Stage" + jj.ToString();
-                    m_CarSounds[i * 10 + j] = s;
+                    m_CarSounds[i * 10 + j] = "CarOut" + i.ToString() + "Stage" + j.ToString();
                 }
             }
         }

@@ -236,7 +236,7 @@ namespace GreenLightProject.GameGraph
                     Position.Y = item.Position.Y;
                 }
 
-                float fontSize = 1.0f;
+                float flicker = 1.0f;
 
                 SpriteFont ActiveFont;
                 if (item.Special)
@@ -245,10 +245,10 @@ namespace GreenLightProject.GameGraph
                     // Elapsed time clamped to 1 s, then fed to a fast sine that maps into 0 to 1.
                     // It makes special pop-ups flicker during their first second, then hold a
                     // fixed alpha factor of sin(50) * 0.5 + 0.5.
-                    fontSize = item.Time.TimeElapsed();
-                    if (fontSize > 1.0f)
-                        fontSize = 1.0f;
-                    fontSize = (float)Math.Sin(fontSize * 50) * 0.5f + 0.5f; 
+                    flicker = item.Time.TimeElapsed();
+                    if (flicker > 1.0f)
+                        flicker = 1.0f;
+                    flicker = (float)Math.Sin(flicker * 50) * 0.5f + 0.5f; 
                 }
                 else
                 {
@@ -257,7 +257,7 @@ namespace GreenLightProject.GameGraph
 
                 // Fades from full to zero alpha over the item's lifetime, scaled by the caller's
                 // AlphaMult and, for special items, by the flicker factor.
-                Color ItemColour = new Color(1, 1, 1, ( 1- timeProg) * AlphaMult * fontSize);
+                Color ItemColour = new Color(1, 1, 1, ( 1- timeProg) * AlphaMult * flicker);
                 Vector2 vCentreOffset = ActiveFont.MeasureString(m_Format.c_str());
                 sink.DrawString(ActiveFont, m_Format.c_str(), Position - (vCentreOffset * 0.5f), ItemColour);
             }

@@ -101,13 +101,13 @@ namespace GreenLightProject.GameGraph
         public void Draw(EntityDraw sink)
         {
             // draw
-            sink.AddBucketQuad(m_Node.Position(), -m_Direction, 0.3f, EntityDrawType.TrafficLight, new Color(255, 255, 255, 255));
+            sink.AddBucketQuad(m_Node.Position(), -m_Direction, 0.3f, EntityDrawType.TrafficLight, Color.White);
         }
 
         public void DrawSelected(EntityDraw sink)
         {
             // draw
-            sink.AddBucketQuad(m_Node.Position(), -m_SelectedDir, 0.3f, EntityDrawType.TLSelection0, new Color(255, 255, 255, 255));
+            sink.AddBucketQuad(m_Node.Position(), -m_SelectedDir, 0.3f, EntityDrawType.TLSelection0, Color.White);
         }
     }
 }

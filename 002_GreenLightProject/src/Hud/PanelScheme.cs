@@ -99,8 +99,6 @@ namespace GreenLightProject.Hud
             l_Target = new Rectangle((int)l_Start.X, (int)l_Start.Y, (int)(l_End.X - l_Start.X), (int)(l_End.Y - l_Start.Y));
             batch.Draw(m_Side, l_Target, m_SideRectangle, Col, -(float)Math.PI * 0.5f, new Vector2(0, 0), SpriteEffects.FlipVertically, 0);
 
-            Vector2 l_Half = m_CornerSize / 2;
-
             l_Start = Position;
             l_End = Position + m_CornerSize;
             l_Target = new Rectangle((int)l_Start.X, (int)l_Start.Y, (int)(l_End.X - l_Start.X), (int)(l_End.Y - l_Start.Y));

@@ -208,7 +208,7 @@ namespace GreenLightProject.Pack
                 {
                     break;
                 }
-                ulong nextScore = DoMult((ulong)LocalScore, PlayerName);
+                ulong nextScore = DoMult(LocalScore, PlayerName);
                 if (nextScore == LocalScore)
                 {
                     DoAdd(MaxParam);
@@ -341,8 +341,7 @@ namespace GreenLightProject.Pack
             }
 
             checksum = decoder.Unpack(11U);
-            uint VPR = decoder.Unpack(5U);
-            return VPR == Commands % 5;
+            return decoder.Unpack(5U) == Commands % 5;
         }
 
         /// <summary>
@@ -445,20 +444,20 @@ namespace GreenLightProject.Pack
             {
                 // Target is range-limited by the name length, so it indexes within a name of that
                 // length; an empty name fails here.
-                ulong tt = PlayerName[comm.Target];
+                ulong letter = PlayerName[comm.Target];
                 switch (comm.Op)
                 {
                     case PackOps.Power:
-                        TScore += Power(tt, comm.Param1);
+                        TScore += Power(letter, comm.Param1);
                         break;
                     case PackOps.PowerMult:
-                        TScore += Power(tt, comm.Param1) * (ulong)comm.Param2;
+                        TScore += Power(letter, comm.Param1) * (ulong)comm.Param2;
                         break;
                     case PackOps.Mult:
-                        TScore += tt * (ulong)comm.Param1;
+                        TScore += letter * (ulong)comm.Param1;
                         break;
                     case PackOps.DblMult:
-                        TScore += tt * (ulong)(comm.Param1 + comm.Param2);
+                        TScore += letter * (ulong)(comm.Param1 + comm.Param2);
                         break;
                     case PackOps.Add:
                         TScore += (ulong)comm.Param1;
