@@ -76,8 +76,7 @@ namespace LorvoTec
         //! a new state of the class with this full name, found through the type provider
         public GameState CreateState(string ClassName)
         {
-            Type type = m_TypeProvider.FindType(ClassName);
-            return (GameState)Activator.CreateInstance(type);
+            return (GameState)Activator.CreateInstance(m_TypeProvider.FindType(ClassName));
         }
 
         //! whether State is the top state

@@ -4,12 +4,12 @@ using Microsoft.Xna.Framework.Graphics;
 namespace LorvoTec
 {
     //just draws some lines
+    /// <summary>
+    /// A separate line batcher. It uses a shader from ShaderManager instead of loading one
+    /// through a ContentManager.
+    /// </summary>
     public class HistogramGraphDraw
     {
-        /// <summary>
-        /// A separate line batcher. It uses a shader from ShaderManager instead of loading one
-        /// through a ContentManager.
-        /// </summary>
         const int MaxLines = 4096;
         const int MaxVerts = MaxLines * 2;
 

@@ -14,10 +14,10 @@ namespace LorvoTec
         public string Name;
         public RenderModel Model;
 
-        public ModelEntry(string name, RenderModel sh)
+        public ModelEntry(string name, RenderModel model)
         {
             Name = name;
-            Model = sh;
+            Model = model;
         }
     }
 

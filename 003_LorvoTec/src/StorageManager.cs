@@ -232,7 +232,7 @@ namespace LorvoTec
         private void OpenContainer()
         {
             // The container is named after the game title, so saves from the same title share it.
-            m_StorageContainer = m_StorageDevice.OpenContainer((GameProgress.GetTitle()));
+            m_StorageContainer = m_StorageDevice.OpenContainer(GameProgress.GetTitle());
         }
 
         //! flush change, release and re-open, again to flush

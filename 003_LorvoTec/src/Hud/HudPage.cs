@@ -17,7 +17,7 @@
 //   children, in order: Text (shown), then steps carried out on A: Event (a name for the game's
 //   CustomEventProvider) and/or a GameStateAction name (Push, Pop, DestroyToRoot, ClearAndPush,
 //   Replace) holding the full class name of the state to create ("" for none), e.g.
-//   <Item><Text>versus</Text><Event>SeedVS</Event><Push>GreenLightProject.GameStates.GameStateLobbyMult</Push></Item>
+//   <Entry><Text>versus</Text><Event>SeedVS</Event><Replace>GreenLightProject.GameStates.GameStateLobbyMult</Replace></Entry>
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
